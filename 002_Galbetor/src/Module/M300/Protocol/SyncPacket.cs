@@ -1,0 +1,74 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+using NLog;
+
+using Legion.Pelvevo;
+using Galbetor.Service;
+using Galbetor.Module.M300.Protocol.Layout.Mutation;
+
+namespace Galbetor.Module.M300.Protocol
+{
+    /// <summary>
+    /// A sync packet parser
+    /// </summary>
+    public class SyncPacket
+    {
+        public byte CurrentProfileIndex;
+        public List<ProfileRaw> Profiles;
+
+        readonly PrimitiveDevice Device;
+        readonly byte[] ProfilesData;
+
+        private static readonly NLog.Logger Logger = NLog.LogManager.GetCurrentClassLogger();
+
+        public SyncPacket(PrimitiveDevice device, byte[] profile_data, List<byte[]> macros)
+        {
+            ProfilesData = profile_data;
+            var reader = new BinaryReader(new MemoryStream(profile_data));
+            Device = device;
+            Parse(reader, macros);
+        }
+        /// <summary>
+        /// Layout: one skipped byte, the current profile index, one skipped byte, then a single
+        /// 129-byte profile. Only profile 0 is built. ReadBytes returns fewer bytes if the data is
+        /// short.
+        /// </summary>
+        void Parse(BinaryReader reader, List<byte[]> macros)
+        {
+            var useless = reader.ReadByte();
+            CurrentProfileIndex = reader.ReadByte();
+            var useless2 = reader.ReadByte();
+            Profiles = new List<ProfileRaw>();
+
+            var macro_ids = new List<List<byte[]>>();
+
+            // A macro belongs to profile 0 when its first byte, its macro id, is in this set.
+            var set = MacroIdMap.GetProfileMacroIdSet(0);
+
+            macro_ids.Add(macros.FindAll(x => set.Contains((int)x[0])));
+
+            var i_1 = 0;
+
+            var packet = reader.ReadBytes(129);
+            Logger.Trace("Profile {0}:\n{1}", i_1, string.Join(",", packet));
+            var profile = new ProfileRaw
+            {
+                ProfileName = $"{Internationalization.FindString("Legion.Profile")} {i_1 + 1}",
+                ProfileRawPacket = packet,
+                ProfileMacroData = macro_ids[i_1],
+            };
+            Profiles.Add(profile);
+        }
+
+        /// <summary>
+        /// Set current profile index
+        /// </summary>
+        public void SetProfileIndex(byte id)
+        {
+            
+        }
+    }
+}

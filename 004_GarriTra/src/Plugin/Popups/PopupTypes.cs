@@ -1,0 +1,15 @@
+namespace GarriTra.Plugin.Popups
+{
+    internal delegate void CloseDelegate();
+
+    /// <summary>
+    /// This differs from SpeedBallStauts: Completed is 2 here and 3 there. Casting between the two
+    /// does not map by name.
+    /// </summary>
+    public enum SpeedBallStatue
+    {
+        Unknow = 0,
+        Progress = 1,
+        Completed = 2,
+    }
+}
