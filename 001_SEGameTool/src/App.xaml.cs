@@ -134,6 +134,8 @@ namespace SEGameTool
 
                                     f_mode = (int)subKey?.GetValue(fpsModeProperty, f_mode);
 
+                                    this.Dispatcher.Invoke(() =>
+                                    {
                                     // Modes 0 and 1 both mean off. The 5-minute exit timer starts
                                     // only when both features are off; either feature being on
                                     // cancels it.
@@ -153,8 +155,6 @@ namespace SEGameTool
                                         TaskHelper.Instance.StopTimerClose();
                                     }
 
-                                    this.Dispatcher.Invoke(() =>
-                                    {
                                         AuxiliaryWindow.Instance.SetWindowState(a_mode, a_color);
                                         FPSWindow.Instance.SetWindowState(f_mode);
                                     });
