@@ -34,17 +34,18 @@ namespace GarriTra
         }
         public void AccelerateBackground()
         {
+            Task stopServicesTask = Task.CompletedTask;
             if (RegistryHelper.Instance.GetIsGamingBoost())
             {
-                StopServices();
+                stopServicesTask = StopServices();
                 CleanMemory();
             }
             // The record is written when either boost or OC mode is on, even if no services were
-            // stopped.
+            // stopped; it waits until StopServices has recorded the services it stopped.
             if (RegistryHelper.Instance.GetIsGamingBoost() ||
                 RegistryHelper.Instance.GetIsPerformOCMode())
             {
-                SaveRecoveryDataFile();
+                stopServicesTask.ContinueWith(t => SaveRecoveryDataFile());
             }
         }
 

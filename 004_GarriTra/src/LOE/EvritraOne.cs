@@ -249,7 +249,8 @@ namespace GarriTra.LOE
             {
                 LogHelper.Log("[EvritraOne] [Start] 开始启动 EvritraOne 服务。");
                 // The handler is attached before the engine starts, so messages sent during
-                // start-up reach OnMessageReceived.
+                // start-up reach OnMessageReceived. Detached first, so it is attached only once.
+                LOEngine.Instance.OnMessageReceived -= OnMessageReceived;
                 LOEngine.Instance.OnMessageReceived += OnMessageReceived;
                 // The engine is started by this relative path. The support check instead looks for
                 // the file under the install directory plus the version folder.
@@ -288,8 +289,7 @@ namespace GarriTra.LOE
                 try
                 {
                     LogHelper.Log("[EvritraOne] [Stop] 开始停止 EvritraOne 服务。");
-                    // The status drops to disconnected before the engine stops. The handler is
-                    // detached only when the process was found running.
+                    // The status drops to disconnected before the engine stops.
                     currentConnectStatus = ConnectStatus.disconnected;
                     LOEngine.Instance.Stop();
                     LOEngine.Instance.OnMessageReceived -= OnMessageReceived;
@@ -314,9 +314,8 @@ namespace GarriTra.LOE
                 return;
             }
 
-            // Start() returns at once when the process is already running, and it resets the
-            // upgrade-popup flag before that check.
-            if (EvritraOneProcessIsExists()) Start();
+            // 服务未运行时先启动
+            if (!EvritraOneProcessIsExists()) Start();
 
             try
             {

@@ -1,7 +1,5 @@
 namespace GarriTra.Plugin.Popups
 {
-    internal delegate void CloseDelegate();
-
     /// <summary>
     /// This differs from SpeedBallStauts: Completed is 2 here and 3 there. Casting between the two
     /// does not map by name.

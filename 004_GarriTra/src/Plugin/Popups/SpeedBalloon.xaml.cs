@@ -6,7 +6,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using WpfControlLibrary.MyControl;
 
 namespace GarriTra.Plugin.Popups
 {

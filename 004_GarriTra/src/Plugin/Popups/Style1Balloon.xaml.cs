@@ -7,7 +7,6 @@ using System.Windows;
 using System.Windows.Input;
 using GarriTra.Plugin.Model;
 using GarriTra.Util;
-using WpfControlLibrary.MyControl;
 
 namespace GarriTra.Plugin.Popups
 {

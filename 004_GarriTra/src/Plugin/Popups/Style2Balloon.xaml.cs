@@ -3,7 +3,6 @@ using GarriTra.Plugin.Model.JsonData;
 using GarriTra.Util;
 using System;
 using System.Windows;
-using WpfControlLibrary.MyControl;
 
 namespace GarriTra.Plugin.Popups
 {

@@ -6,7 +6,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Web;
 using System.Windows;
-using WpfControlLibrary.MyControl;
 
 namespace GarriTra.Plugin.Popups
 {

@@ -7,7 +7,6 @@ using System.IO;
 using System.Web;
 using System.Windows;
 using System.Windows.Input;
-using WpfControlLibrary.MyControl;
 
 namespace GarriTra.Plugin.Popups
 {
