@@ -214,7 +214,6 @@ namespace Galbetor
                 {
                     CheckUpdate();
                 });
-                CheckSoftwareUpdateTask.DisposeWith(disposables);
 
                 this.OneWayBind(ViewModel, vm => vm.Router, v => v.RoutedViewHost.Router).DisposeWith(disposables);
                 this.OneWayBind(ViewModel, vm => vm.Devices, v => v.DeviceNavi.ItemsSource).DisposeWith(disposables);
@@ -443,11 +442,8 @@ namespace Galbetor
 
         private void Delete_FW_File(string filename)
         {
-            var record_path = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
-            string user = Environment.UserName;
-            var FWDirectory = string.Format(@"{0}\Evritra\Legion\Input\{1}", record_path, user);
-            var record = string.Format(@"{0}\{1}", FWDirectory, filename);
-            File.Delete(record);
+            // CommonPath creates the per-user folder, which File.Delete needs.
+            File.Delete(CommonPath.GetFilePath(filename));
         }
 
         private void ButtonMinimize_Click(object sender, RoutedEventArgs e)

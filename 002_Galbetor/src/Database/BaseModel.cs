@@ -22,7 +22,7 @@ namespace Galbetor.Database
         /// and they stay null on loaded objects until this runs again. Delete reads Id when called,
         /// not when bound.
         /// </summary>
-        static public void EnableOpeartion<T>(LiteCollection<T> Collection, T o) where T : BaseModel
+        static public void EnableOpeartion<T>(ILiteCollection<T> Collection, T o) where T : BaseModel
         {
             o.Upsert = () => Collection.Upsert(o);
             o.Updata = () => Collection.Update(o);

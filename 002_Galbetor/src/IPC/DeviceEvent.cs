@@ -3,6 +3,7 @@ using Galbetor.UI;
 using Newtonsoft.Json.Linq;
 using NLog;
 using ReactiveUI;
+using Splat;
 using System;
 using System.Reactive.Linq;
 using System.Windows;

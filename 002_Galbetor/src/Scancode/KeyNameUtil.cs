@@ -74,7 +74,7 @@ namespace Galbetor.Scancode
             }
             // When Windows returns no name, retry once with the extended flag flipped. If that
             // also fails, the result is an empty string.
-            if (Windows.GetKeyNameText(scan_code_internal, keyName, 260) <= 0)
+            if (UI.KeyAction.WindowsAPI.Windows.GetKeyNameText(scan_code_internal, keyName, 260) <= 0)
             {
                 if (scan_code[0] == 0xE0)
                 {
@@ -84,7 +84,7 @@ namespace Galbetor.Scancode
                 {
                     scan_code_internal = 0x01000000 | (scan_code[0] << 16);
                 }
-                Windows.GetKeyNameText(scan_code_internal, keyName, 260);
+                UI.KeyAction.WindowsAPI.Windows.GetKeyNameText(scan_code_internal, keyName, 260);
             }
             return keyName.ToString();
         }

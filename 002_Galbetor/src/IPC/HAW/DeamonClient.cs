@@ -1,5 +1,4 @@
 using Galbetor.UI;
-using Galbetor.UI.Handy;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using NLog;
@@ -61,13 +60,13 @@ namespace Galbetor.IPC.HAW
         }
 
         /// <summary>
-        /// Posts a status notification carrying processTime, then sends the same frame
-        /// SendMessageWithoutStatus would.
+        /// Sends the same frame SendMessageWithoutStatus would, then posts a status notification
+        /// carrying processTime (its listener may show a modal wait, so the frame goes first).
         /// </summary>
         public void SendMessage(Service.PrimitiveMessage request, int processTime)
         {
-            MessageBus.Current.SendMessage((Legion.Pelvevo.Internationalization.FindString("Legion.IPC.Applying"), processTime), "NotifyStatusAutomatically");
             SendMessageRaw(request);
+            MessageBus.Current.SendMessage((Legion.Pelvevo.Internationalization.FindString("Legion.IPC.Applying"), processTime), "NotifyStatusAutomatically");
         }
 
         /// <summary>
@@ -171,7 +170,7 @@ namespace Galbetor.IPC.HAW
                 if (magic == 67572001)
                 {
                     short version = br.ReadInt16();
-                    short length = br.ReadInt16();
+                    ushort length = br.ReadUInt16();
                     Logger.Trace("Receive a packet version={0} length={1} data_length={2}", version, length, tri_byte_length);
                     var str = encoding.GetString(br.ReadBytes(length), 0, length);
                     processed += length;
@@ -224,7 +223,7 @@ namespace Galbetor.IPC.HAW
                 // Waits up to 1500 ms. A timeout falls into the catch, which warns and exits with
                 // -100.
                 await _PipeStream.ConnectAsync(1500);
-                MessageBus.Current.SendMessage(this, "OnDeamonConnected");
+                MessageBus.Current.SendMessage<Service.IDeamonClient>(this, "OnDeamonConnected");
                 byte[] buf = new byte[65536];
                 while (true)
                 {

@@ -2,8 +2,6 @@ using LiteDB;
 using Galbetor.Database;
 using Galbetor.Module.Common.KeyboardMouse;
 using Galbetor.UI;
-using Galbetor.UI.Mask;
-using Galbetor.UI.Mask.VirtualKey;
 using Galbetor.UI.Menu;
 using Galbetor.UI.KeyAction;
 using Galbetor.UI.Macro;
@@ -29,10 +27,11 @@ using System.Reactive.Disposables;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using Interface = Galbetor.UI.KeyAction.Interface;
 
 namespace Galbetor.Module.K300
 {
+    using Interface = Galbetor.UI.KeyAction.Interface;
+
     public class DeviceClient : BaseDeviceClient
     {
         new static readonly NLog.Logger Logger = LogManager.GetCurrentClassLogger();
@@ -50,7 +49,12 @@ namespace Galbetor.Module.K300
         public delegate void Switch_Effect(int type_index);
         public event Switch_Effect Switch_effect;
 
-        private LiteCollection<ProfileRaw> ProfilesCollection;
+        /// <summary>
+        /// The profile page of the profile selected in the navigation, or null.
+        /// </summary>
+        public IProfileDetail SelectedProfileDetail => DeviceViewModel?.GetSelectedProfile()?.Detail;
+
+        private ILiteCollection<ProfileRaw> ProfilesCollection;
 
         byte[] DefaultProfileData;
 
@@ -112,12 +116,12 @@ namespace Galbetor.Module.K300
             if (CurrentConfiguration == null)
             {
                 CurrentConfiguration = new Configuration();
-                configurationCollection.EnableOpeartion(CurrentConfiguration);
+                BaseModel.EnableOpeartion(configurationCollection, CurrentConfiguration);
                 CurrentConfiguration.Upsert();
             }
             else
             {
-                configurationCollection.EnableOpeartion(CurrentConfiguration);
+                BaseModel.EnableOpeartion(configurationCollection, CurrentConfiguration);
             }
             // Registered under the same "K300_{layout}" key as the database, but as a different
             // service type.
@@ -252,7 +256,7 @@ namespace Galbetor.Module.K300
 
             foreach (var obj in ProfilesCollection.FindAll())
             {
-                ProfilesCollection.EnableOpeartion(obj);
+                BaseModel.EnableOpeartion(ProfilesCollection, obj);
                 var item = new DeviceProfileItemViewModel(this, new ProfileViewModel(obj, this),
                     obj.ProfileName,
                     DeviceViewModel.SelectProfileCommand, DeviceViewModel.DeleteProfileCommand, DeviceViewModel.RenameProfileCommand);
@@ -300,9 +304,10 @@ namespace Galbetor.Module.K300
                         var binaryReader = new BinaryReader(new MemoryStream(binaryData));
 
                         // for K300
+                        // The effect key: the selected profile moves to its next effect.
                         if (binaryData[2] == 0x02 && binaryData[3] == 0x0c)
                         {
-                            Bus.SendMessage<(IRoutableDeviceProfile, int)>((DeviceViewModel.GetSelectedProfile(), 1), "OnCurrentEffectIndexChanged");
+                            Switch_effect?.Invoke(1);
                         }
 
                         // Skips bytes 0 and 1. The report must hold at least 64 bytes (2 skipped
@@ -393,7 +398,7 @@ namespace Galbetor.Module.K300
         {
             // Local profiles, configuration and macros are removed before the device command is
             // sent, whatever its outcome.
-            ProfilesCollection.Delete(_ => true);
+            ProfilesCollection.DeleteMany(_ => true);
             CurrentConfiguration.Delete();
             CurrentMacroManager.Restory();
             Galbetor.Service.IDeamonClient Client = Locator.Current.GetService<IDeamonClient>();
@@ -410,7 +415,7 @@ namespace Galbetor.Module.K300
 
         public override ImageSource GetDeviceIcon()
         {
-            return new BitmapImage(new Uri(@"\Module\K300\Media\DeviceIcon.png", UriKind.Relative));
+            return new BitmapImage(new Uri("/Module/K300/Media/DeviceIcon.png", UriKind.Relative));
         }
 
         public override ObservableCollection<Control> GenerateKeyActionContextMenu(IDeviceButtonAction deviceButtonAction)
@@ -465,7 +470,7 @@ namespace Galbetor.Module.K300
                 ProfileName = name,
                 ProfileRawPacket = DefaultProfileData
             };
-            ProfilesCollection.EnableOpeartion(profileRaw);
+            BaseModel.EnableOpeartion(ProfilesCollection, profileRaw);
             profileRaw.Upsert();
 
             return new DeviceProfileItemViewModel(this, new ProfileViewModel(profileRaw, this), name,
@@ -664,11 +669,12 @@ namespace Galbetor.Module.K300
 
         internal bool CompareWith(byte[] binaryData0)
         {
-            // Copies the device's bytes at 322 and 384 into this packet, so those two positions
-            // never cause a mismatch and the in-memory packet keeps the device values afterwards.
-            // Both arrays need at least 385 bytes, or an IndexOutOfRangeException is thrown.
-            ProfileRawPacket[322] = binaryData0[322];
-            ProfileRawPacket[384] = binaryData0[384];
+            // Copies the device's brightness (lighting byte 2, 0x182) and game-mode enable (0x1C0)
+            // into this packet: the keyboard's own hot-keys change them, so they never cause a
+            // mismatch and the in-memory packet keeps the device values afterwards. Both arrays
+            // need at least 449 bytes, or an IndexOutOfRangeException is thrown.
+            ProfileRawPacket[0x182] = binaryData0[0x182];
+            ProfileRawPacket[0x1C0] = binaryData0[0x1C0];
             var ret = ProfileRawPacket.SequenceEqual(binaryData0);
             return ret;
         }

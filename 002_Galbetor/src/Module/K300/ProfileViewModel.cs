@@ -1,4 +1,3 @@
-using Galbetor.Device;
 using Galbetor.Module.Common.KeyboardMouse;
 using Galbetor.Module.K300.Protocol;
 using Galbetor.UI;
@@ -469,11 +468,11 @@ namespace Galbetor.Module.K300
                             action.DefaultAction.Name = "Fn";
                         }
 
-                        if(location is KeyLayoutRectLocation rect)
+                        if(action != null && location is KeyLayoutRectLocation rect)
                         {
                             // The third argument is true when the action has not been modified
                             // from its default.
-                            var button = new KeyLayoutButtonViewModel(rect, action, !action.IsModified(), this.CurrentDeviceClient, db => deviceClient.GenerateKeyActionContextMenu(db));
+                            var button = new KeyLayoutButtonViewModel(rect, action, !action.IsModified(), this.CurrentDeviceClient, db => deviceClient.GenerateKeyActionContextMenu(db), true, true);
                             key_button_lists.Add(button);
                         }
                         
@@ -501,6 +500,7 @@ namespace Galbetor.Module.K300
                     if (Selected != null)
                     {
                         Logger.Trace("Lighting Selected Changed!!");
+                        Profile.LightingParam.SetCustomLightingOfSelectedKey(Selected);
                         SaveProfileToDatabase();
                     }
                 });
@@ -513,7 +513,7 @@ namespace Galbetor.Module.K300
             // the event's profile Detail is this instance. ObserveOn moves the work to the UI
             // thread before bound properties change. DisposeWith ends the subscription when
             // Disposables is disposed.
-            messageBus.Listen<(IRoutableDeviceProfile profile, int index, byte[] reportData)>(nameof(DSYSClient.OnCurrentEffectIndexChanged))
+            messageBus.Listen<(IRoutableDeviceProfile profile, int index, byte[] reportData)>("OnCurrentEffectIndexChanged")
                 .ObserveOn(RxApp.MainThreadScheduler)
                 .Subscribe(param =>
                 {
@@ -566,7 +566,7 @@ namespace Galbetor.Module.K300
                 })
                 .DisposeWith(Disposables);
 
-            messageBus.Listen<(IRoutableDeviceProfile profile, HashSet<ushort> pressedEventData)>(nameof(DSYSClient.OnKeyPressedEvent))
+            messageBus.Listen<(IRoutableDeviceProfile profile, HashSet<ushort> pressedEventData)>("OnKeyPressedEvent")
             .ObserveOn(RxApp.MainThreadScheduler)
             .Subscribe(param =>
             {
@@ -579,7 +579,7 @@ namespace Galbetor.Module.K300
 
 
             // 接受到更改按鍵功能信息
-            messageBus.Listen<(IRoutableDeviceProfile profile, IDeviceButtonAction button, IBareButtonAction mapping)>(nameof(DSYSClient.ProfileChangeKeyAction))
+            messageBus.Listen<(IRoutableDeviceProfile profile, IDeviceButtonAction button, IBareButtonAction mapping)>("ProfileChangeKeyAction")
                 .ObserveOn(RxApp.MainThreadScheduler)
                 .Subscribe(param =>
                 {
@@ -624,6 +624,11 @@ namespace Galbetor.Module.K300
         /// </summary>
         public void DeviceClient_Switch_effect(int type_index)
         {
+            // Every profile page of the device listens; only the selected one changes.
+            if (!ReferenceEquals(CurrentDeviceClient.SelectedProfileDetail, this))
+            {
+                return;
+            }
             Application.Current.Dispatcher.Invoke(() =>
             {
                 if (LightingEffect == 5)

@@ -39,7 +39,7 @@ namespace Galbetor.Module.K500
     /// </summary>
     public class DeviceClient : BaseDeviceClient
     {
-        private LiteCollection<ProfileRaw> ProfilesCollection;
+        private ILiteCollection<ProfileRaw> ProfilesCollection;
 
         private byte[] DefaultProfileData;
 
@@ -418,7 +418,7 @@ namespace Galbetor.Module.K500
         /// </summary>
         public override void RestoreToFactory()
         {
-            ProfilesCollection.Delete(_ => true);
+            ProfilesCollection.DeleteMany(_ => true);
             CurrentConfiguration.Delete();
 
             CurrentMacroManager.Restory();
@@ -444,7 +444,7 @@ namespace Galbetor.Module.K500
 
         public override ImageSource GetDeviceIcon()
         {
-            return new BitmapImage(new Uri(@"\Module\K500\Media\DeviceIcon.png", UriKind.Relative));
+            return new BitmapImage(new Uri("/Module/K500/Media/DeviceIcon.png", UriKind.Relative));
         }
 
         /// <summary>

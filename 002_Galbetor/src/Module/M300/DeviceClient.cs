@@ -4,7 +4,6 @@ using Galbetor.Module.Common.KeyboardMouse;
 using Galbetor.Module.M300.Protocol;
 using Galbetor.Module.M300.Protocol.Layout.Mutation;
 using Galbetor.Service;
-using Galbetor.UI.Command;
 using Galbetor.UI.KeyAction;
 using Galbetor.UI.KeyAction.Interface;
 using Galbetor.UI.KeyAction.Mouse;
@@ -52,7 +51,7 @@ namespace Galbetor.Module.M300
             Locator.CurrentMutable.RegisterLazySingleton(() => new LiteDatabase(Path), SupportedDeviceModule());
         }
 
-        LiteCollection<ProfileRaw> ProfilesCollection;
+        ILiteCollection<ProfileRaw> ProfilesCollection;
         LiteDatabase CurrentDatabase;
         Configuration CurrentConfiguration;
 
@@ -89,12 +88,22 @@ namespace Galbetor.Module.M300
 
         protected int LeftButton;
 
+        /// <summary>
+        /// Keeps the left-click count of the profile in use and tells the listeners whether one
+        /// more left button may be remapped.
+        /// </summary>
+        internal void UpdateLeftButton(int count)
+        {
+            LeftButton = count;
+            Bus.SendMessage(LeftButton > 1, "CanSetLeftButton");
+        }
+
         public DeviceClient(PrimitiveDevice device) : base(device)
         {
             // Resolves the database registered in InitDeviceClient, so InitDeviceClient must run
             // before any client is built.
             CurrentDatabase = Locator.Current.GetService<LiteDatabase>(Device.ModelName);
-            LiteCollection<Configuration> ConfigurationCollection = CurrentDatabase.GetCollection<Configuration>();
+            ILiteCollection<Configuration> ConfigurationCollection = CurrentDatabase.GetCollection<Configuration>();
             CurrentConfiguration = ConfigurationCollection.FindAll().FirstOrDefault();
             // On first run there is no stored configuration, so a fresh one is created and
             // persisted by the Upsert below.
@@ -351,7 +360,7 @@ namespace Galbetor.Module.M300
         /// </summary>
         public override void RestoreToFactory()
         {
-            ProfilesCollection.Delete(_ => true);
+            ProfilesCollection.DeleteMany(_ => true);
             CurrentConfiguration.Delete();
             // From here on CurrentConfiguration is null.
             CurrentConfiguration = null;
@@ -371,7 +380,7 @@ namespace Galbetor.Module.M300
 
         public override ImageSource GetDeviceIcon()
         {
-            return new BitmapImage(new Uri("\\Module\\m300\\Media\\DeviceIcon.png", UriKind.Relative));
+            return new BitmapImage(new Uri("/Module/M300/Media/DeviceIcon.png", UriKind.Relative));
         }
 
         /// <summary>
@@ -455,6 +464,7 @@ namespace Galbetor.Module.M300
         {
             if (profile.Detail is ProfileViewModel profileRaw)
             {
+                UpdateLeftButton(profileRaw.Profile.LeftButtonCount);
                 IDeamonClient Client = Locator.Current.GetService<IDeamonClient>();
                 // The active id is persisted before the send. So the database marks this profile
                 // active even if the write to the device does not complete, and the next sync

@@ -2,7 +2,6 @@ using Legion.Pelvevo;
 using LiteDB;
 using Galbetor.Database;
 using Galbetor.Database.Macro;
-using Galbetor.Markup;
 using Galbetor.Module.Common.KeyboardMouse;
 using Galbetor.Module.M500.Protocol;
 using Galbetor.Module.M500.Protocol.Layout.Mutation;
@@ -40,7 +39,7 @@ namespace Galbetor.Module.M500
     {
         private readonly static NLog.Logger Logger = NLog.LogManager.GetCurrentClassLogger();
 
-        private LiteCollection<ProfileRaw> ProfilesCollection;
+        private ILiteCollection<ProfileRaw> ProfilesCollection;
 
         private LiteDatabase CurrentDatabase;
 
@@ -49,6 +48,16 @@ namespace Galbetor.Module.M500
         private ProfileRaw Profile3;
 
         private int LeftButton;
+
+        /// <summary>
+        /// Keeps the left-click count of the profile in use and tells the listeners whether one
+        /// more left button may be remapped.
+        /// </summary>
+        internal void UpdateLeftButton(int count)
+        {
+            LeftButton = count;
+            Bus.SendMessage(LeftButton > 1, "CanSetLeftButton");
+        }
 
         public static string SupportedDeviceModule()
         {
@@ -573,7 +582,7 @@ namespace Galbetor.Module.M500
         {
             // A factory reset wipes the local state first: saved profiles, configuration, macros
             // and the colour file. Only then is the device itself reset.
-            ProfilesCollection.Delete(_ => true);
+            ProfilesCollection.DeleteMany(_ => true);
 
             CurrentConfiguration.Delete();
             CurrentConfiguration = null;
@@ -598,7 +607,7 @@ namespace Galbetor.Module.M500
 
         public override ImageSource GetDeviceIcon()
         {
-            return new BitmapImage(new Uri(@"\Module\M500\Media\DeviceIcon.png", UriKind.Relative));
+            return new BitmapImage(new Uri("/Module/M500/Media/DeviceIcon.png", UriKind.Relative));
         }
 
         public override ObservableCollection<Control> GenerateKeyActionContextMenu(IDeviceButtonAction deviceButtonAction)
@@ -668,6 +677,7 @@ namespace Galbetor.Module.M500
         {
             if (profile.Detail is ProfileViewModel view)
             {
+                UpdateLeftButton(view.Profile.LeftButtonCount);
                 if (view.Profile.ProfileHardwareIndex != 3)
                 {
                     CurrentConfiguration.ActivedProfile = null;

@@ -1,5 +1,4 @@
 using Galbetor.Database;
-using Galbetor.Module.M500.Protocol.Parser;
 using LiteDB;
 using NLog;
 using System;
@@ -47,6 +46,8 @@ namespace Galbetor.Module.M500
             {
                 try
                 {
+                    // A null macro list counts as empty, as in M300 and M600.
+                    if (ProfileMacroData == null) ProfileMacroData = new List<byte[]>();
                     if(ProfileMacroData.Count != macros.Count)
                     {
                         return false;

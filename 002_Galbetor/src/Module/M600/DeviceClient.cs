@@ -44,11 +44,20 @@ namespace Galbetor.Module.M600 {
     {
         private static readonly NLog.Logger Logger = LogManager.GetCurrentClassLogger();
 
-        private LiteCollection<ProfileRaw> ProfilesCollection;
+        private ILiteCollection<ProfileRaw> ProfilesCollection;
         private LiteDatabase CurrentDatabase;
         private Configuration CurrentConfiguration;
 
         protected int LeftButton = 0;
+
+        /// <summary>
+        /// Keeps the left-click count of the profile in use and tells the listeners whether one
+        /// more left button may be remapped.
+        /// </summary>
+        internal void UpdateLeftButton(int count) {
+            LeftButton = count;
+            Bus.SendMessage(LeftButton > 1, "CanSetLeftButton");
+        }
 
         protected DispatcherTimer batteryTimer = null;
         protected DispatcherTimer connectionTimer = null;
@@ -447,7 +456,7 @@ namespace Galbetor.Module.M600 {
 
         public override void RestoreToFactory() {
             // Purge all profiles and configurations.
-            ProfilesCollection.Delete((_) => { return true; });
+            ProfilesCollection.DeleteMany(_ => true);
             // Leaves CurrentConfiguration null. No profile or sync work may run on this client
             // afterwards.
             CurrentConfiguration.Delete();
@@ -461,7 +470,7 @@ namespace Galbetor.Module.M600 {
         }
 
         public override System.Windows.Media.ImageSource GetDeviceIcon() {
-            System.Windows.Media.ImageSource ic = new System.Windows.Media.Imaging.BitmapImage(new Uri("\\Module\\m600\\Media\\DeviceIcon.png", UriKind.Relative));
+            System.Windows.Media.ImageSource ic = new System.Windows.Media.Imaging.BitmapImage(new Uri("/Module/M600/Media/DeviceIcon.png", UriKind.Relative));
             return ic;
         }
 
@@ -482,7 +491,7 @@ namespace Galbetor.Module.M600 {
 
             var RestoreCommand = ReactiveCommand.Create<IDeviceButtonAction, Unit>(
                 param => {
-                    Bus.SendMessage((param, new MouseButtonAction(MouseButtonAction.Disable1)), "ChangeKeyAction");
+                    Bus.SendMessage((param, (IBareButtonAction)new MouseButtonAction(MouseButtonAction.Disable1)), "ChangeKeyAction");
                     return Unit.Default;
                 }
              );
@@ -492,7 +501,7 @@ namespace Galbetor.Module.M600 {
             if (deviceButtonAction.DefaultAction is MouseButtonAction Action && (Action.Scancode == MouseButtonAction.Disable1 || Action.Scancode == MouseButtonAction.Disable2)) {
                 var RestoreCommand1 = ReactiveCommand.Create<IDeviceButtonAction, Unit>(
                     param => {
-                        Bus.SendMessage((param, new MouseButtonAction(Action.Scancode)), "ChangeKeyAction");
+                        Bus.SendMessage((param, (IBareButtonAction)new MouseButtonAction(Action.Scancode)), "ChangeKeyAction");
                         return Unit.Default;
                     }
                  );
@@ -541,6 +550,7 @@ namespace Galbetor.Module.M600 {
 
         public override void WriteCurrentProfileToDevice(IRoutableDeviceProfile profile) {
             if (profile.Detail is ProfileViewModel detail) {
+                UpdateLeftButton(detail.Profile.LeftButtonCount);
                 var Daemon = Locator.Current.GetService<IDeamonClient>();
                 // The profile is marked active and saved before the send, so a later sync compares
                 // against this profile.

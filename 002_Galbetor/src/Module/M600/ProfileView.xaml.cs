@@ -11,14 +11,12 @@ using System.Windows.Threading;
 using NLog;
 using System.Security.Principal;
 using Galbetor.UI.Mouse;
-using Legion.Pelvevo.Lights;
 using System.Windows.Interop;
 using System.Diagnostics;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Runtime.CompilerServices;
 using Galbetor.Module.M600.Protocol;
-using Galbetor.AST;
 using Newtonsoft.Json.Linq;
 using System.Configuration;
 

@@ -30,7 +30,7 @@ namespace Galbetor.UI.KeyAction
         /// Each generated item runs the command with the pair of the target device action and the
         /// chosen bare action.
         /// </summary>
-        ObservableCollection<Control> GenerateContextMenuItems(IDeviceButtonAction action, ReactiveCommand<(IDeviceButtonAction, IBareButtonAction), Unit> command);
+        ObservableCollection<Control> GenerateContextMenuItems(IDeviceButtonAction action, ReactiveCommand<(IDeviceButtonAction deviceButtonAction, IBareButtonAction bareAction), Unit> command);
 
         /// <summary>
         /// Restory library from database.

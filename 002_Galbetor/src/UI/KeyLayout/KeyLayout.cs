@@ -1,7 +1,7 @@
 using Galbetor.UI.KeyAction;
-using Galbetor.UI.KeyAction.Common;
 using Galbetor.UI.Indicator;
 using ReactiveUI;
+using Splat;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -44,6 +44,11 @@ namespace Galbetor.UI.KeyLayout
         public string KeyName { get { return _KeyName; } set { this.RaiseAndSetIfChanged(ref _KeyName, value); } }
         public Visibility MenuMouseVisibility { get; }        
 
+        /// <summary>
+        /// The key toggles its selection on click even when the layout's mouse selection is off.
+        /// </summary>
+        public bool CanBeSelect { get; }
+
         public int OffsetIndex { get; }
         public Rect Position { get; }
         public Geometry BorderPath { get; protected set; }
@@ -65,11 +70,13 @@ namespace Galbetor.UI.KeyLayout
             IDeviceButtonAction deviceButtonAction,
             bool select,
             IDeviceProfileModelKeyboardMouseClient device,
-            Func<IDeviceButtonAction, System.Collections.IEnumerable> contextMenuGenerator,
-            bool ObserveActionChange,
-            bool ObserveSelectChange,
-            CircularIndicatorViewModel indicatorView = null)
+            Func<IDeviceButtonAction, System.Collections.IEnumerable> contextMenuGenerator = null,
+            bool ObserveActionChange = false,
+            bool ObserveSelectChange = false,
+            CircularIndicatorViewModel indicatorView = null,
+            bool canBeSelect = false)
         {
+            this.CanBeSelect = canBeSelect;
             this._IsSelected = select;
             this.DeviceClient = device;
             this.Device = device.Device;
@@ -210,7 +217,7 @@ namespace Galbetor.UI.KeyLayout
             {
                 if (control is KeyLayoutButtonView button)
                 {
-                    ButtonIsCheckedExtension.SetEnableToggle(button.KeyButton, EnableMouseSelection);
+                    ButtonIsCheckedExtension.SetEnableToggle(button.KeyButton, EnableMouseSelection || button.ViewModel.CanBeSelect);
                 }
             }
         }

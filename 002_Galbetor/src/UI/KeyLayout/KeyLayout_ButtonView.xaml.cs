@@ -9,7 +9,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using Galbetor.UI.KeyAction.Interface;
-using Galbetor.UI.KeyAction.ViewModel;
 using NLog;
 using ReactiveUI;
 using Button = System.Windows.Controls.Button;

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Galbetor.UI.KeyAction.Interface;
-using Galbetor.UI.KeyLayout.ViewModel;
 
 namespace Galbetor.UI.KeyLayout
 {
@@ -11,11 +10,11 @@ namespace Galbetor.UI.KeyLayout
         /// The layout button id becomes Offset. It is kept separate from DeviceOffset, the device's
         /// own numbering.
         /// </summary>
-        public KeyPosition(int layout_button_id, int device_offset, IBareButtonAction action)
+        public KeyPosition(int id, int offset, IBareButtonAction kbAction)
         {
-            Offset = layout_button_id;
-            DeviceOffset = device_offset;
-            KeyAction = action;
+            Offset = id;
+            DeviceOffset = offset;
+            KeyAction = kbAction;
         }
 
         public int Offset { get; }

@@ -31,7 +31,7 @@ namespace Galbetor.UI.Macro
     public class MacroManager : ReactiveObject, IActionManager
     {
         private static readonly Logger Logger = NLog.LogManager.GetCurrentClassLogger();
-        protected LiteCollection<MacroModel> CurrentMacroCollection;
+        protected ILiteCollection<MacroModel> CurrentMacroCollection;
         protected ReactiveCommand<MacroAction, System.Reactive.Unit> RenameMacroCommand;
         protected ReactiveCommand<MacroAction, System.Reactive.Unit> DeleteMacroCommand;
         protected IObservable<bool> CanRecordNewToLibraryMacro;
@@ -335,7 +335,7 @@ namespace Galbetor.UI.Macro
             }
         }
 
-        public MacroManager(IDeviceProfileModelKeyboardMouseClient deviceClient, LiteCollection<MacroModel> MacroCollection, bool enableMouseClick, bool enableMouseWheel)
+        public MacroManager(IDeviceProfileModelKeyboardMouseClient deviceClient, ILiteCollection<MacroModel> MacroCollection, bool enableMouseClick = true, bool enableMouseWheel = true)
         {
             CurrentDeviceClient = deviceClient;
             CurrentMacroCollection = MacroCollection;
@@ -434,7 +434,7 @@ namespace Galbetor.UI.Macro
         /// </summary>
         public void Restory()
         {
-            CurrentMacroCollection.Delete(_ => true);
+            CurrentMacroCollection.DeleteMany(_ => true);
             NotifyMenuChangeObservable();
         }
 

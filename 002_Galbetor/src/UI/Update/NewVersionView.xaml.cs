@@ -48,6 +48,7 @@ namespace Galbetor.UI.Update
             Process.Start(new ProcessStartInfo
             {
                 FileName = "https://support.example/downloads/accessorycentral",
+                UseShellExecute = true,
                 Verb = "open"
             });
             this.DialogResult = true;

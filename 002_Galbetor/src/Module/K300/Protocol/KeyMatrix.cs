@@ -28,18 +28,13 @@ using Layouts = System.Collections.Generic.List<System.Collections.Generic.KeyVa
 
 using IDeviceButtonActionSet = System.Collections.Generic.ISet<Galbetor.UI.KeyAction.IDeviceButtonAction>;
 using IMacroActionSequence = System.Collections.Generic.List<Galbetor.Database.Macro.Interface.IMacroAction>;
-using Galbetor.Protocol;
 using System.Runtime.CompilerServices;
-using Galbetor.UI.GPU;
 using System.Windows.Media;
-using Galbetor.Protocol.RAW;
 using LiteDB;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Legion.Pelvevo;
 using System.Reactive.Linq;
-using Galbetor.UI.UserControls;
-using static Galbetor.UI.KeyAction.Keyboard.KeyActionDelayVariant;
 
 namespace Galbetor.Module.K300.Protocol
 {

@@ -8,9 +8,9 @@ using Galbetor.UI.KeyAction.Keyboard;
 using Galbetor.UI.KeyLayout;
 using Galbetor.UI.Macro;
 using Legion.Pelvevo;
-using Legion.UI.Verbose.Features.KeyLight.KeyCustomize;
 using NLog;
 using ReactiveUI;
+using Splat;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -279,7 +279,7 @@ namespace Galbetor.Module.K500.Protocol
         {
             var position = from.FindIndex(m => m == null ? false : m.SequenceEqual(scancode));
 
-            if (position > 0)
+            if (position >= 0)
             {
                 return to[position];
             }

@@ -1,6 +1,3 @@
-using Galbetor.Helper.Serialization;
-using Galbetor.Module.BIOSSpecific;
-using Galbetor.Module.BIOSSpecific.Interface;
 using Galbetor.Module.K500.Protocol.Layout;
 using Galbetor.UI.KeyAction;
 using Galbetor.UI.KeyLayout;

@@ -12,8 +12,6 @@ using Microsoft.Win32;
 using Galbetor.Scancode.Table;
 using Galbetor.Database.Macro;
 using Galbetor.Database.Macro.Interface;
-using Galbetor.Module.M300.Protocol.Configuration.Config;
-using Galbetor.Module.M300.Protocol.Configuration.Mutation;
 using Splat;
 using Galbetor.Service;
 using Galbetor.Module.M300.Protocol.Layout.Mutation;
@@ -69,7 +67,7 @@ namespace Galbetor.Module.M300.Protocol
         /// Counts the key-matrix slots bound to left click. It is filled during parsing, and
         /// SetAction keeps it at one or more.
         /// </summary>
-        int LeftButtonCount = 0;
+        internal int LeftButtonCount = 0;
         DeviceClient CurrentDeviceClient;
 
         static readonly NLog.Logger Logger = NLog.LogManager.GetCurrentClassLogger();

@@ -9,9 +9,7 @@ using Galbetor.UI.KeyAction;
 using Galbetor.UI.KeyAction.Interface;
 using Galbetor.UI.KeyAction.Keyboard;
 using Galbetor.UI.KeyAction.Mouse;
-using Galbetor.UI.KeyAction.Multimedia;
 using Galbetor.UI.KeyLayout;
-using Galbetor.UI.Lighting;
 using Galbetor.UI.Macro;
 using NLog;
 using ReactiveUI;
@@ -52,7 +50,7 @@ namespace Galbetor.Module.M500.Protocol
         public readonly byte ProfileHardwareIndex;
         private ProfileRaw ProfileRaw;
         private byte[] Reserved1;
-        private int LeftButtonCount = 0;
+        internal int LeftButtonCount = 0;
         public ISet<IDeviceButtonAction> DeviceMatrix;
         private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
         private DeviceClient CurrentDeviceClient;

@@ -15,7 +15,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Galbetor.UI.Macro;
-using static Galbetor.UI.VisualManager;
 using System.Windows.Media;
 using System.Windows;
 using Legion.Pelvevo;
@@ -192,7 +191,7 @@ namespace Galbetor.Module.M600.Protocol
         /// Number of buttons currently assigned left click (scancode 0x00), first counted in
         /// ParseKeyMatrix.
         /// </summary>
-        int LeftButtonCount = 0;
+        internal int LeftButtonCount = 0;
 
         /// <summary>
         /// Refuses any change that would leave no button on left click, and shows a message

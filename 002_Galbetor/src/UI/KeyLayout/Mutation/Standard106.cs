@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Windows;
-using Galbetor.UI.KeyLayout.Parser;
 using System.Windows.Controls;
 using System.Windows.Media;
 

@@ -1,0 +1,90 @@
+// Minimal shims for the WPF names the linked keyboard files use (the test runs on plain
+// net10.0), plus the K500 client members Protocol.Profile reads and a temp-folder CommonPath.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Windows.Media;
+
+namespace System.Windows
+{
+    public enum VerticalAlignment { Top, Center, Bottom, Stretch }
+
+    public enum HorizontalAlignment { Left, Center, Right, Stretch }
+
+    public struct Point
+    {
+        public Point(double x, double y)
+        {
+            X = x;
+            Y = y;
+        }
+
+        public double X { get; }
+        public double Y { get; }
+    }
+
+    public struct Rect
+    {
+        public Rect(double x, double y, double width, double height)
+        {
+            X = x;
+            Y = y;
+            Width = width;
+            Height = height;
+        }
+
+        public double X { get; }
+        public double Y { get; }
+        public double Width { get; }
+        public double Height { get; }
+    }
+}
+
+namespace System.Windows.Media
+{
+    public class PointCollection : List<System.Windows.Point>
+    {
+    }
+
+    public class Geometry
+    {
+    }
+}
+
+namespace CustomRoundedCornersPolygon
+{
+    public class RoundedCornersPolygon
+    {
+        public PointCollection Points { get; set; }
+        public double ArcRoundness { get; set; }
+        public bool IsClosed { get; set; }
+        public Geometry Data => new Geometry();
+    }
+}
+
+namespace Galbetor.UI.KeyLayout
+{
+    internal static class DispatcherShim
+    {
+        public static void Invoke(this System.Windows.Threading.Dispatcher dispatcher, Action action)
+        {
+            action();
+        }
+    }
+}
+
+namespace Galbetor.Utility
+{
+    internal static class CommonPath
+    {
+        public static string GetFilePath(string fileName, string sub = null)
+        {
+            return Path.Combine(Path.GetTempPath(), fileName);
+        }
+    }
+}
+
+namespace Galbetor.Module.K500
+{
+    public class DeviceClient : Galbetor.Tests.Mice.MouseClientShim { }
+}
