@@ -74,8 +74,8 @@ namespace SEGameTool
                     {
                         CompositionTarget.Rendering -= CompositionTarget_Rendering;
                         stopwatch.Reset();
-                        // Hidden, not closed: this window stays open so that closing the aim overlay
-                        // never closes the application's last window.
+                        // Hidden, not closed: under App's default ShutdownMode (OnLastWindowClose),
+                        // closing both overlays would end the app at once, before the 5-minute auto-exit.
                         Hide();
                         is_show = false;
 

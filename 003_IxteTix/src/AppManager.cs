@@ -1,6 +1,4 @@
-using Communication;
 using Communication.Model;
-using EvritraOne.League;
 using NLog;
 
 namespace IxteTix
@@ -22,8 +20,8 @@ namespace IxteTix
         }
 
         /// <summary>
-        /// Shows the pop-up for a phone's request (call on the UI thread). The user's answer goes back to the
-        /// phone; an accepted phone becomes the connected entry of the device list.
+        /// Shows the pop-up for a phone's request (call on the UI thread). An accepted phone becomes the
+        /// connected, selected entry of the device list.
         /// </summary>
         public void PhoneToWindowPop(ConnectionTask task, int type)
         {
@@ -31,18 +29,11 @@ namespace IxteTix
             PhoneConnectPopWindow pop = new PhoneConnectPopWindow(task);
             pop.Closed += (s, e) =>
             {
+                _logger.Info($"PhoneToWindowPop accepted = {pop.Accepted} task = {task}");
                 if (pop.Accepted)
                 {
-                    task.ConnectState = EmConnState.Connected;
-                    TransStateHolder.Instance.WorkState = EmWorkState.Connected;
                     SearchDeviceWindow.GetInstance().SetConnectedShareEndUser(task);
                 }
-                else
-                {
-                    task.ConnectState = EmConnState.Disconnected;
-                }
-                _logger.Info($"PhoneToWindowPop answered task = {task}");
-                LeagueCommunication.GetInstance().ReplyConnectionRequest(task, pop.Accepted);
             };
             pop.Show();
         }

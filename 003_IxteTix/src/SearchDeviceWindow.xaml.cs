@@ -1,6 +1,5 @@
 using Communication.Model;
 using System.Collections.ObjectModel;
-using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 
@@ -54,14 +53,6 @@ namespace IxteTix
             }
             user.UserState = EmUserUIState.Connected;
             DeviceList.SelectedItem = user;
-        }
-
-        protected override void OnClosing(CancelEventArgs e)
-        {
-            // The list is kept for the whole run: closing only hides it.
-            e.Cancel = true;
-            Hide();
-            base.OnClosing(e);
         }
     }
 }

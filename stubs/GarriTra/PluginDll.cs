@@ -62,16 +62,10 @@ namespace GarriTra
         public event PluginNotifyCallback PluginNotify;
 
         /// <summary>
-        /// True while the hardware data stream for the EvritraOne device runs.
-        /// </summary>
-        public bool IsEvritraOneDataRunning { get; private set; }
-
-        /// <summary>
         /// Starts the hardware data stream for the EvritraOne device.
         /// </summary>
         public void StartEvritraOneData()
         {
-            IsEvritraOneDataRunning = true;
             LogHelper.Log("[PluginDll] [StartEvritraOneData]");
         }
 
@@ -80,7 +74,6 @@ namespace GarriTra
         /// </summary>
         public void StopEvritraOneData()
         {
-            IsEvritraOneDataRunning = false;
             LogHelper.Log("[PluginDll] [StopEvritraOneData]");
         }
 

@@ -1,7 +1,7 @@
 // Stand-in for the BLE GATT server of the phone link (LeagueCommunication) and for the phone app on its other
 // side: the radio and the vendor's phone app are not available. A "phone" is any local client of the named pipe
 // "IxteTix.Phone" that writes text lines: "connect <phone name>" asks to connect, "disconnect" ends the
-// connection (so does closing the pipe). The user's answer to a request comes back as "accepted" or "rejected".
+// connection (so does closing the pipe).
 using Communication;
 using Communication.Model;
 using NLog;
@@ -18,10 +18,8 @@ namespace EvritraOne.League
     /// </summary>
     public class LeagueCommunication
     {
-        /// <summary>
-        /// Pipe a phone connects to.
-        /// </summary>
-        public const string PhonePipeName = "IxteTix.Phone";
+        // Pipe a phone connects to.
+        private const string PhonePipeName = "IxteTix.Phone";
 
         private static readonly Logger _logger = LogManager.GetCurrentClassLogger();
         private static readonly LeagueCommunication instance = new LeagueCommunication();
@@ -29,7 +27,6 @@ namespace EvritraOne.League
         private readonly object _lock = new object();
         private int mode;
         private Thread serverThread;
-        private StreamWriter phoneWriter;
         private ConnectionTask currentTask;
 
         /// <summary>
@@ -78,49 +75,17 @@ namespace EvritraOne.League
             _logger.Info($"StartGattServer mode = {mode} pipe = {PhonePipeName}");
         }
 
-        /// <summary>
-        /// Sends the user's answer to the phone that made the request, if it is still there. A rejected request
-        /// ends that phone's connection.
-        /// </summary>
-        public void ReplyConnectionRequest(ConnectionTask task, bool accepted)
-        {
-            lock (_lock)
-            {
-                if (task != currentTask || phoneWriter == null)
-                {
-                    return;
-                }
-                if (!accepted)
-                {
-                    currentTask = null;
-                }
-                try
-                {
-                    phoneWriter.WriteLine(accepted ? "accepted" : "rejected");
-                }
-                catch (IOException e)
-                {
-                    _logger.Warn($"ReplyConnectionRequest failed: {e.Message}");
-                }
-            }
-        }
-
         private void Serve()
         {
             while (true)
             {
                 try
                 {
-                    using (NamedPipeServerStream pipe = new NamedPipeServerStream(PhonePipeName, PipeDirection.InOut, 1))
+                    using (NamedPipeServerStream pipe = new NamedPipeServerStream(PhonePipeName, PipeDirection.In, 1))
                     {
                         pipe.WaitForConnection();
                         _logger.Info("phone attached");
                         StreamReader reader = new StreamReader(pipe, new UTF8Encoding(false));
-                        lock (_lock)
-                        {
-                            phoneWriter = new StreamWriter(pipe, new UTF8Encoding(false));
-                            phoneWriter.AutoFlush = true;
-                        }
                         string line;
                         while ((line = reader.ReadLine()) != null)
                         {
@@ -131,10 +96,6 @@ namespace EvritraOne.League
                 catch (IOException e)
                 {
                     _logger.Warn($"phone link: {e.Message}");
-                }
-                lock (_lock)
-                {
-                    phoneWriter = null;
                 }
                 _logger.Info("phone detached");
                 Disconnect();

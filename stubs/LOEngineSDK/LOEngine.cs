@@ -21,10 +21,8 @@ namespace LOEngineSDK
     /// </summary>
     public class LOEngine
     {
-        /// <summary>
-        /// Environment variable that hands the pipe name to the engine process.
-        /// </summary>
-        public const string PipeVariable = "LOENGINE_PIPE";
+        // Environment variable that hands the pipe name to the engine process.
+        private const string PipeVariable = "LOENGINE_PIPE";
 
         private static readonly LOEngine _instance = new LOEngine();
 
@@ -192,6 +190,10 @@ namespace LOEngineSDK
             }
             catch (ObjectDisposedException)
             {
+            }
+            catch (OperationCanceledException)
+            {
+                // the pipe was closed by Stop or a new Start while waiting
             }
             lock (_lock)
             {

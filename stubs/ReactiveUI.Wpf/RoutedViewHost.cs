@@ -27,11 +27,6 @@ namespace ReactiveUI
             set { SetValue(RouterProperty, value); }
         }
 
-        /// <summary>
-        /// The contract used to look up views.
-        /// </summary>
-        public string ViewContract { get; set; }
-
         private static void OnRouterChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var host = (RoutedViewHost)d;
@@ -64,7 +59,7 @@ namespace ReactiveUI
                 return;
             }
 
-            var view = ViewLocator.Current.ResolveView(viewModel, ViewContract);
+            var view = ViewLocator.Current.ResolveView(viewModel);
             if (view == null)
             {
                 throw new InvalidOperationException($"No view is registered for {viewModel.GetType().FullName}.");

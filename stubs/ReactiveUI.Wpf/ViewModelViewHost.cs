@@ -17,27 +17,12 @@ namespace ReactiveUI
             nameof(ViewModel), typeof(object), typeof(ViewModelViewHost), new PropertyMetadata(null, OnChanged));
 
         /// <summary>
-        /// The view contract dependency property.
-        /// </summary>
-        public static readonly DependencyProperty ViewContractProperty = DependencyProperty.Register(
-            nameof(ViewContract), typeof(string), typeof(ViewModelViewHost), new PropertyMetadata(null, OnChanged));
-
-        /// <summary>
         /// The view model whose view is shown.
         /// </summary>
         public object ViewModel
         {
             get { return GetValue(ViewModelProperty); }
             set { SetValue(ViewModelProperty, value); }
-        }
-
-        /// <summary>
-        /// The contract used to look up the view.
-        /// </summary>
-        public string ViewContract
-        {
-            get { return (string)GetValue(ViewContractProperty); }
-            set { SetValue(ViewContractProperty, value); }
         }
 
         private static void OnChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -50,7 +35,7 @@ namespace ReactiveUI
                 return;
             }
 
-            var view = ViewLocator.Current.ResolveView(viewModel, host.ViewContract);
+            var view = ViewLocator.Current.ResolveView(viewModel);
             if (view == null)
             {
                 throw new InvalidOperationException($"No view is registered for {viewModel.GetType().FullName}.");

@@ -18,6 +18,8 @@ namespace LegionHaw
         private readonly int SlotCount;
         private readonly int KeyCount;
         private readonly int DpiCount;
+        private readonly int DpiLevels;
+        private readonly int LightingZones;
         private readonly int ProfileSize;
         private readonly byte[] DefaultKeys;
         private readonly ushort[] DefaultDpi;
@@ -33,6 +35,10 @@ namespace LegionHaw
         private int RateOffset => DpiOffset + 4 * DpiCount;
         private int LightingOffset => RateOffset + 15;
 
+        /// <summary>
+        /// The factory profiles equal the client's Module/Mxxx/DefaultProfile.cs, so a fresh client finds the device
+        /// holding the profile it stores and sends nothing back.
+        /// </summary>
         public MouseDevice(string model, JObject entry)
         {
             // Key slots by device offset with the default action's first byte (MxxxLayoutKeyboard with
@@ -43,20 +49,26 @@ namespace LegionHaw
                 case "M300":
                     SlotCount = 1;
                     DefaultKeys = new byte[] { 0xB0, 0xB1, 0xB2, 0xB5, 0xB6, 0xB3, 0xB4, 0x01, 0x00, 0xC1 };
-                    DefaultDpi = new ushort[] { 4, 8, 16, 24, 32 };   // x100 DPI
+                    DefaultDpi = new ushort[] { 8, 16, 32, 48, 64 };   // x100 DPI
+                    DpiLevels = 3;
+                    LightingZones = 1;
                     ProfileSize = 129;
                     break;
                 case "M500":
                     SlotCount = 4;
                     DefaultKeys = new byte[] { 0xB0, 0xB1, 0xB2, 0xB5, 0xB6, 0xB3, 0xB4, 0xC4, 0xC5, 0xCA };
-                    DefaultDpi = new ushort[] { 8, 16, 32, 64, 128 };   // x50 DPI
+                    DefaultDpi = new ushort[] { 8, 16, 32, 64, 96 };   // x50 DPI
+                    DpiLevels = 5;
+                    LightingZones = 3;
                     ProfileSize = 154;
                     break;
                 default:
                     SlotCount = 2;
                     DefaultKeys = new byte[] { 0xB0, 0xB1, 0xB2, 0xB5, 0xB6, 0xB3, 0xB4, 0x00, 0x01, 0xC1, 0xD0 };
-                    // DPI table indices (the client's M600 DPITable), 400/800/1600/3200 at 100 DPI a step.
-                    DefaultDpi = new ushort[] { 3, 7, 15, 31 };
+                    // DPI table indices (the client's M600 DPITable, index n = (n + 1) x 100 DPI): 800 to 6400 DPI.
+                    DefaultDpi = new ushort[] { 7, 15, 31, 63 };
+                    DpiLevels = 4;
+                    LightingZones = 2;
                     ProfileSize = 142;
                     break;
             }
@@ -71,7 +83,22 @@ namespace LegionHaw
             return ModelName == "M600" ? false : null;
         }
 
+        /// <summary>
+        /// The M600 also reports its flash count after every write that changed its memory, so the client keeps
+        /// the count its profile was written with (the next sync re-sends only when someone else changed it).
+        /// </summary>
         protected override bool Apply(string action, JObject content, Action<string, JToken> reply, Action<string, JToken> notify)
+        {
+            int before = FlashCount;
+            bool known = ApplyAction(action, content, reply, notify);
+            if (ModelName == "M600" && FlashCount != before)
+            {
+                notify("flash_count", new JObject(new JProperty("flash_count", FlashCount)));
+            }
+            return known;
+        }
+
+        private bool ApplyAction(string action, JObject content, Action<string, JToken> reply, Action<string, JToken> notify)
         {
             var profile = Profiles[CurrentIndex];
             switch (action)
@@ -261,10 +288,19 @@ namespace LegionHaw
                     SetUInt16(profile, DpiOffset + 4 * d, DefaultDpi[d]);
                     SetUInt16(profile, DpiOffset + 4 * d + 2, DefaultDpi[d]);
                 }
-                // Report rate raw 0 (the fastest), DPI level 2 current and default, all levels in use.
+                // Report rate raw 0 (the fastest), DPI level 2 current and default, DpiLevels levels in use.
                 profile[RateOffset + 1] = 1;
                 profile[RateOffset + 2] = 1;
-                profile[RateOffset + 3] = (byte)(DpiCount - 1);
+                profile[RateOffset + 3] = (byte)(DpiLevels - 1);
+                // Lighting (UI/Mouse/MouseLighting.cs): the M500 block starts with one kept byte, then 12-byte
+                // zones of effect (01 static), primary RGB, alternate RGB and 5 kept bytes: static red, blue alternate.
+                int zone = ProfileSize - 12 * LightingZones;
+                for (int z = 0; z < LightingZones; z++, zone += 12)
+                {
+                    profile[zone] = 0x01;
+                    profile[zone + 1] = 0xFF;
+                    profile[zone + 6] = 0xFF;
+                }
                 Profiles[i] = profile;
                 Macros[i] = new List<byte[]>();
             }

@@ -33,17 +33,20 @@ namespace GarriTra.Tests
         }
 
         [Fact]
-        public void Plugin_notifications_reach_listeners_and_calls_to_unknown_plugins_are_dropped()
+        public void Plugin_notifications_reach_listeners_and_popups_and_speed_ball_open_are_shown()
         {
             var seen = new List<string>();
-            PluginEventDelegate handler = (name, category, json) => seen.Add(name + ":" + category + ":" + json);
+            PluginEventDelegate handler = (name, category, json) => seen.Add(name + ":" + category);
             PluginDlls.Instance.PluginEventDelegate += handler;
-            PluginDlls.Instance.PluginDllNotify_Callback("PluginProxyLZSpeeding", PluginNotifyCategory.SpeedBall, "{\"status\":2}");
+            PluginDlls.Shown.Clear();
+            PluginDlls.Instance.PluginDllNotify_Callback("PluginProxyLZSpeeding", PluginNotifyCategory.Popup,
+                "{\"style_id\":2,\"action\":\"Upgrade\",\"button_text\":\"OK\",\"title\":\"T\",\"content\":\"C\",\"duration\":-1}");
+            PluginDlls.Instance.PluginDllNotify_Callback("PluginProxyLZSpeeding", PluginNotifyCategory.SpeedBall, "{\"status\":2,\"progress\":40}");
+            PluginDlls.Instance.PluginDllNotify_Callback("PluginProxyLZSpeeding", PluginNotifyCategory.SpeedBall, "{\"status\":1,\"progress\":5,\"title\":\"S\"}");
             PluginDlls.Instance.PluginEventDelegate -= handler;
 
-            Assert.Equal(new[] { "PluginProxyLZSpeeding:SpeedBall:{\"status\":2}" }, seen);
-            PluginDlls.Instance.Execute("NoSuchPlugin", "{}");
-            PluginDlls.Instance.Execute("PluginProxyLZSpeeding", "{}");
+            Assert.Equal(new[] { "PluginProxyLZSpeeding:Popup", "PluginProxyLZSpeeding:SpeedBall", "PluginProxyLZSpeeding:SpeedBall" }, seen);
+            Assert.Equal(new[] { "popup Style2 T C PluginProxyLZSpeeding Upgrade OK -1", "speedball S 5" }, PluginDlls.Shown);
         }
 
         [Fact]
@@ -51,6 +54,27 @@ namespace GarriTra.Tests
         {
             Assert.Equal(6, Utils.GetTextLength("ab中文"));
             Assert.Equal(0, Utils.GetTextLength(null));
+        }
+    }
+}
+
+namespace GarriTra.Plugin
+{
+    /// <summary>
+    /// The WPF half of PluginDlls replaced by a record of what would be shown.
+    /// </summary>
+    public partial class PluginDlls
+    {
+        internal static readonly List<string> Shown = new List<string>();
+
+        partial void ShowPopup(GarriTra.Plugin.Model.PopupData data, int duration)
+        {
+            Shown.Add($"popup {data.StyleId} {data.Title} {data.Content} {data.PluginName} {data.Action} {data.ButtonText} {duration}");
+        }
+
+        partial void ShowSpeedBall(GarriTra.Plugin.Model.SpeedBallData data)
+        {
+            Shown.Add($"speedball {data.Title} {data.Progress}");
         }
     }
 }

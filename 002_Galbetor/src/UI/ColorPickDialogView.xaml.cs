@@ -39,6 +39,9 @@ namespace Galbetor.UI
             //获取 recenc color
             string databsePath = CommonPath.GetFilePath("legion_user_configuration.db");
             var db = new LiteDatabase(databsePath);
+            // LiteDB keeps its write handle (shared for reading only) until disposed: release it with the dialog, or
+            // the next opening cannot write the history on Windows.
+            Closed += (s, e) => db.Dispose();
             var coll = db.GetCollection<ColorHistory>();
             var enumerator = coll.FindAll();
 

@@ -121,6 +121,22 @@ namespace Galbetor.Tests.Core
         }
 
         [Fact]
+        public void ManualRemoveAndLoadComeBackAsDeviceEvents()
+        {
+            var arrivals = Collect<PrimitiveDevice>("OnDeviceArrival", out var s1);
+            var removals = Collect<string>("OnDeviceRemove", out var s2);
+            using (s1)
+            using (s2)
+            {
+                var device = new PrimitiveDevice { DevicePath = "p2", ModelName = "K500", Session = "rs-1" };
+                MessageBus.Current.SendMessage(device, "RemoveDeviceManually");
+                Assert.Equal("rs-1", Take(removals));
+                MessageBus.Current.SendMessage(device, "LoadDeviceManually");
+                Assert.Same(device, Take(arrivals));
+            }
+        }
+
+        [Fact]
         public async Task SeveralFramesInOneReadAndLongPayloadsArrive()
         {
             var messages = Collect<PrimitiveMessage>("ReceivedDeamonMessage", out var subscription);

@@ -11,6 +11,8 @@ namespace System.Windows
 
     public enum HorizontalAlignment { Left, Center, Right, Stretch }
 
+    public enum Visibility { Visible, Hidden, Collapsed }
+
     public struct Point
     {
         public Point(double x, double y)

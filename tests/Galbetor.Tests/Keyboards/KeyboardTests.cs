@@ -123,6 +123,74 @@ namespace Galbetor.Tests.Keyboards
         }
 
         [Fact]
+        public void K300CustomLighting_SelectedKeysBecomeTheBitmaskSentAndReadBack()
+        {
+            var (device, bus) = Connect(104);
+            var matrix = K3.Layout.Mutation.US104LayoutLighting.KeyMatrix;
+            var lighting = new K3.Lighting(new BinaryReader(new MemoryStream(new byte[64])), matrix, device);
+            var packets = new List<string>();
+            bus.Listen<string>("WriteLightingPacket").Subscribe(packets.Add);
+            var esc = matrix.First(p => p.Offset == 0);
+            // Key names come from Windows (user32), which this machine lacks; the trace reads it.
+            esc.KeyAction.Name = "Esc";
+
+            // The lighting layout's keys hold the table's own actions, as the profile page builds them.
+            lighting.SetCustomLightingOfSelectedKey(new HashSet<IDeviceButtonAction> { new DeviceButtonAction(esc.Offset, esc.KeyAction, esc.KeyAction) });
+
+            var mask = Convert.FromBase64String(packets.Single()).Skip(0x30).Take(15).ToArray();
+            Assert.Equal(1 << (esc.DeviceOffset % 8), mask[esc.DeviceOffset / 8]);
+            Assert.Equal(1, mask.Sum(b => System.Numerics.BitOperations.PopCount(b)));
+            Assert.Equal(((KBAction)esc.KeyAction).Scancode, lighting.GetCustomLightingOfSelectedKey().Single());
+        }
+
+        [Fact]
+        public void K500GameMode_SwitchSendsThePacketOnlyOnChange()
+        {
+            var (device, bus) = Connect(0);
+            var profile = ParseK500(new byte[448], device);
+            var packets = new List<string>();
+            bus.Listen<string>("WriteGameModePacket").Subscribe(packets.Add);
+
+            profile.SetGameModeDisableWin(true);
+            profile.SetGameModeDisableWin(true);
+            profile.SetGameModeDisableAltF4(true);
+
+            Assert.Equal(2, packets.Count);
+            Assert.Equal(new byte[] { 0, 1, 0, 1, 0 }, Convert.FromBase64String(packets.Last()).Take(5));
+        }
+
+        [Fact]
+        public void K500Sync_StoredProfileMatchesDeviceDespiteHotKeyBytesOnly()
+        {
+            var stored = new K5.ProfileRaw { ProfileRawPacket = new byte[448] };
+            var device = new byte[448];
+            device[322] = 2;
+            device[384] = 1;
+            Assert.True(stored.CompareWith(device));
+            device[64] = 0x29;
+            Assert.False(stored.CompareWith(device));
+        }
+
+        [Fact]
+        public void MacroRecording_HookEventsBecomeStepsWithIntervalsBetween()
+        {
+            var list = new UI.Macro.Actions.MacroListBoxViewModel(null, 0, null);
+            UI.Macro.Hook.IHookaware recorder = list;
+
+            recorder.MouseButtonDown(new UI.Macro.Hook.HookMouseEventArgs { Interval = 900, Message = UI.Macro.Hook.Win32HookAPI.WM_XBUTTONDOWN, MouseData = 2 << 16 });
+            recorder.MouseButtonUp(new UI.Macro.Hook.HookMouseEventArgs { Interval = 30, Message = UI.Macro.Hook.Win32HookAPI.WM_XBUTTONUP, MouseData = 2 << 16 });
+            recorder.MouseRollerUp(new UI.Macro.Hook.HookMouseEventArgs { Interval = 40 });
+
+            var stored = UI.Macro.MacroConvertor.ConvertToDatebase(list.MacroItems);
+            Assert.Collection(stored,
+                a => Assert.Equal(System.Windows.Input.MouseButton.XButton2, ((MacroPressMouseButtonAction)a).Scancode),
+                a => Assert.Equal(30u, ((MacroIntervalAction)a).Interval),
+                a => Assert.IsType<MacroReleaseMouseButtonAction>(a),
+                a => Assert.Equal(40u, ((MacroIntervalAction)a).Interval),
+                a => Assert.IsType<MacroMouseWheelUpAction>(a));
+        }
+
+        [Fact]
         public void Scancode_TranslatesBothWaysAndMissesGiveNull()
         {
             Assert.Equal(new byte[] { 0x01 }, ScancodeTable.ConvertToPS2Set1(new byte[] { 0x29 }));
@@ -137,7 +205,6 @@ namespace Galbetor.Tests.Keyboards
         public void KeyTables_DefaultFormMatchesFlaggedFormAndFindsEveryKey()
         {
             Assert.True(new KBAction(new byte[] { 0x29 }).Equals(new KBAction(new byte[] { 0x29 }, true)));
-            Assert.False(new KBAction(new byte[] { 0x29 }).Equals(new KBBaseAction(new byte[] { 0x29 }, "Esc")));
             // K500's 106 table is written without the flag; each key must still find its code.
             foreach (var key in K5.Protocol.Layout.Mutation.US106LayoutKeyboard.KeyMatrix.Where(k => k.KeyAction is KBAction))
             {

@@ -1,7 +1,6 @@
 // Minimal shims for the names the linked mouse files use that live in WPF-bound files of the
 // program (the test runs on plain net10.0). They carry only the members the linked code calls.
 using System.Collections.Generic;
-using System.Linq;
 using System.Reactive.Disposables;
 using Galbetor.Database.Macro;
 using Galbetor.Database.Macro.Interface;
@@ -57,16 +56,14 @@ namespace Galbetor.UI
 namespace Galbetor.UI.Macro
 {
     /// <summary>
-    /// Stands in for the macro library: a plain list searched the way MacroManager searches.
+    /// Stands in for an empty macro library: a decoded sequence becomes an unnamed device macro, as
+    /// MacroManager does for a sequence it does not hold.
     /// </summary>
     public class MacroManager
     {
-        public List<MacroModel> Library = new List<MacroModel>();
-
         internal MacroModel FindByMacroActionSequence(List<IMacroAction> actions)
         {
-            var found = Library.FirstOrDefault(m => m.Equals(actions));
-            return new MacroModel { Name = found?.Name ?? "Legion.Macro.DeviceMacro", MacroActionSequence = actions };
+            return new MacroModel { Name = "Legion.Macro.DeviceMacro", MacroActionSequence = actions };
         }
     }
 }

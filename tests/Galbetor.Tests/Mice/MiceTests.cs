@@ -163,6 +163,31 @@ namespace Galbetor.Tests.Mice
         }
 
         [Fact]
+        public void PerformanceSettings_SendRawValuesAndDeviceChangesStayLocal()
+        {
+            var (client, bus) = Connect<M5.DeviceClient>();
+            var sent = new List<(string, int)>();
+            foreach (var topic in new[] { "WriteReportRatePacket", "WriteDPIMaxLevelPacket", "WriteDPIActiveIndexPacket" })
+                bus.Listen<int>(topic).Subscribe(v => sent.Add((topic, v)));
+            var raw = new M5.ProfileRaw { ProfileRawPacket = M5.DefaultProfile.Raw };
+            var profile = new M5.Protocol.Profile(client, raw, 3);
+
+            profile.SetReportRate(0);
+            profile.SetPerformanceOptionsCount(3);
+            profile.SetPerformanceActiveIndex(1);
+            Assert.Equal(new[] { ("WriteReportRatePacket", 4), ("WriteDPIMaxLevelPacket", 2), ("WriteDPIActiveIndexPacket", 1) }, sent);
+            Assert.Equal(0, profile.GetReportRate());
+            Assert.Equal(new byte[] { 4, 1, 1, 2 }, raw.ProfileRawPacket.Skip(102).Take(4));
+
+            // A DPI level switched on the device, and a surface tuning result, only update the stored profile.
+            profile.SetPerformanceActiveIndexWithoutNotifiyDevice(2);
+            profile.SetSurfaceValue(0x0BF8);
+            Assert.Equal(3, sent.Count);
+            Assert.Equal(2, raw.ProfileRawPacket[103]);
+            Assert.Equal(new byte[] { 0x0B, 0xF8 }, raw.ProfileRawPacket.Skip(112).Take(2));
+        }
+
+        [Fact]
         public void ProfileCompare_FollowsEachModelsRules()
         {
             var device = M3.DefaultProfile.Raw;

@@ -60,13 +60,13 @@ namespace Galbetor.IPC.HAW
         }
 
         /// <summary>
-        /// Sends the same frame SendMessageWithoutStatus would, then posts a status notification
-        /// carrying processTime (its listener may show a modal wait, so the frame goes first).
+        /// Posts a status notification carrying processTime, then sends the same frame
+        /// SendMessageWithoutStatus would.
         /// </summary>
         public void SendMessage(Service.PrimitiveMessage request, int processTime)
         {
-            SendMessageRaw(request);
             MessageBus.Current.SendMessage((Legion.Pelvevo.Internationalization.FindString("Legion.IPC.Applying"), processTime), "NotifyStatusAutomatically");
+            SendMessageRaw(request);
         }
 
         /// <summary>

@@ -349,8 +349,7 @@ namespace Galbetor.Module.K300
                         var binaryData = Convert.FromBase64String(packet.ToString());
                         var binaryReader = new BinaryReader(new MemoryStream(binaryData));
 
-                        // The payload carries the raw bytes, so its type differs from the one sent
-                        // under the same name in the key case.
+                        // The payload carries the raw bytes for the profile page's colours.
                         Bus.SendMessage((DeviceViewModel.GetSelectedProfile(), 1, binaryData), "OnCurrentEffectIndexChanged");
                     }
                     break;

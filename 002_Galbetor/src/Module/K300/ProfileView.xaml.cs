@@ -257,19 +257,32 @@ namespace Galbetor.Module.K300
                     // order inside a zone list does not matter.
                     for (int i = 0; i < cur.Count; i++)
                     {
-                        ViewModel.LightingLayoutViewModel.KeyLayoutButtonViewModels.FirstOrDefault(x =>
+                        var key = ViewModel.LightingLayoutViewModel.KeyLayoutButtonViewModels.FirstOrDefault(x =>
                         {
                             if (x.OffsetIndex == cur[i]) return true;
                             return false;
-                        }).IsSelected = true;
+                        });
+                        // Shown only: inside a transaction the layout keeps its custom-lighting
+                        // selection, and the keys lit here are turned off again on leave.
+                        if (!key.IsSelected)
+                        {
+                            key.InTranscation = true;
+                            key.IsSelected = true;
+                            key.InTranscation = false;
+                            ZoneShown.Add(key);
+                        }
                     }
                 });
             });
         }
 
         /// <summary>
-        /// Clears IsSelected on every key of the lighting layout, not only the hovered zone. Any
-        /// selection made there before the hover is cleared as well.
+        /// The keys the hovered zone lit that were not selected before.
+        /// </summary>
+        private readonly List<KeyLayoutButtonViewModel> ZoneShown = new List<KeyLayoutButtonViewModel>();
+
+        /// <summary>
+        /// Turns off the keys the hover lit; the custom-lighting selection stays as it was.
         /// </summary>
         private void lighting_color_MouseLeave(object sender, MouseEventArgs e)
         {
@@ -278,10 +291,13 @@ namespace Galbetor.Module.K300
                 var layoutModel = ViewModel.LightingLayoutViewModel.KeyLayoutButtonViewModels[0];
                 Dispatcher.Invoke(() =>
                 {
-                    for (int i = 0; i < ViewModel.LightingLayoutViewModel.KeyLayoutButtonViewModels.Count; i++)
+                    foreach (var key in ZoneShown)
                     {
-                        ViewModel.LightingLayoutViewModel.KeyLayoutButtonViewModels[i].IsSelected = false;
+                        key.InTranscation = true;
+                        key.IsSelected = false;
+                        key.InTranscation = false;
                     }
+                    ZoneShown.Clear();
                 });
             });
         }

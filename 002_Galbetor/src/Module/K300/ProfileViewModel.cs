@@ -468,7 +468,7 @@ namespace Galbetor.Module.K300
                             action.DefaultAction.Name = "Fn";
                         }
 
-                        if(action != null && location is KeyLayoutRectLocation rect)
+                        if(location is KeyLayoutRectLocation rect)
                         {
                             // The third argument is true when the action has not been modified
                             // from its default.

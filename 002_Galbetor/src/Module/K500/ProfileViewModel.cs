@@ -369,7 +369,7 @@ namespace Galbetor.Module.K500
                         });
 
                        
-                        if (dbAction != null && location is KeyLayoutRectLocation _loc)
+                        if (location is KeyLayoutRectLocation _loc)
                         {
                             // A button starts selected when its action is not modified. The key's
                             // context menu comes from the device client.

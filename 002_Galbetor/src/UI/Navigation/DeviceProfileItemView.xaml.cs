@@ -1,3 +1,4 @@
+using System;
 using System.Reactive;
 using System.Reactive.Disposables;
 using System.Windows.Controls;
@@ -8,13 +9,16 @@ using ReactiveUI;
 namespace Galbetor.UI.Navigation
 {
     /// <summary>
-    /// A profile entry: its name, and a context menu to rename or delete it when the profile allows.
+    /// A profile entry: its name, a click to select it, and a context menu to rename or delete it when the profile allows.
     /// </summary>
     public partial class DeviceProfileItemView : ReactiveUserControl<DeviceProfileItemViewModel>
     {
         public DeviceProfileItemView()
         {
             InitializeComponent();
+
+            // A click selects the profile and, through SelectCommand, its device, also when the list already has it selected.
+            MouseLeftButtonUp += (s, e) => ViewModel?.SelectCommand?.Execute(ViewModel).Subscribe();
 
             this.WhenActivated(disposables =>
             {

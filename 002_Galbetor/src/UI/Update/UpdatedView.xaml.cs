@@ -93,6 +93,7 @@ namespace Galbetor.UI.Update
                                         // up-to-date window is closed.
                                         Scheduler.Schedule(RxApp.MainThreadScheduler, () =>
                                         {
+                                            if (!IsVisible) return;
                                             var window_nod = new UpToDataView()
                                             {
                                                 Owner = Application.Current.MainWindow
@@ -110,6 +111,7 @@ namespace Galbetor.UI.Update
                                     // window offers the server's version.
                                     Scheduler.Schedule(RxApp.MainThreadScheduler, () =>
                                     {
+                                        if (!IsVisible) return;
                                         var window = new NewVersionView(InternetVersion)
                                         {
                                             Owner = Application.Current.MainWindow
@@ -138,6 +140,8 @@ namespace Galbetor.UI.Update
                     // shown, owned by the main window.
                     Scheduler.Schedule(RxApp.MainThreadScheduler, () =>
                     {
+                        // A window already closed (cancelled) takes no result.
+                        if (!IsVisible) return;
                         this.DialogResult = false;
 
                         // 错误窗口
@@ -155,12 +159,13 @@ namespace Galbetor.UI.Update
                 #endregion
             });
 
+            // .NET cannot abort a thread: a cancelled check runs on in the background and its results are dropped.
+            CheckUpdataThread.IsBackground = true;
             CheckUpdataThread.Start();
         }
 
         private void ButtonCancel_Click(object sender, RoutedEventArgs e)
         {
-            CheckUpdataThread.Abort();
             this.DialogResult = false;
         }
     }

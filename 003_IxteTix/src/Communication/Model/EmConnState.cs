@@ -6,7 +6,6 @@ namespace Communication.Model
     public enum EmConnState
     {
         Disconnected,
-        Connecting,
-        Connected
+        Connecting
     }
 }

@@ -5,7 +5,6 @@ namespace Communication.Model
     /// </summary>
     public enum EmWorkState
     {
-        Idle,
-        Connected
+        Idle
     }
 }
