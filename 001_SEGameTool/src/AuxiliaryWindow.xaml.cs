@@ -17,18 +17,18 @@ namespace SEGameTool
     {
         [DllImport("USER32.DLL", EntryPoint = "SetWindowLong")]
         [DefaultDllImportSearchPaths(DllImportSearchPath.System32)]
-        private static extern uint SetWindowLong(IntPtr hwnd, int nIndex, uint dwNewLong);
+        internal static extern uint SetWindowLong(IntPtr hwnd, int nIndex, uint dwNewLong);
 
         [DllImport("USER32.DLL", EntryPoint = "GetWindowLong")]
         [DefaultDllImportSearchPaths(DllImportSearchPath.System32)]
-        private static extern uint GetWindowLong(IntPtr hwnd, int nIndex);
+        internal static extern uint GetWindowLong(IntPtr hwnd, int nIndex);
 
         /// <summary>
         /// 透明窗口
         /// </summary>
-        private const int WS_EX_TRANSPARENT = 0x20;
-        private const int GWL_EXSTYLE = -20;
-        private const int WS_EX_TOOLWINDOW = 0x80;
+        internal const int WS_EX_TRANSPARENT = 0x20;
+        internal const int GWL_EXSTYLE = -20;
+        internal const int WS_EX_TOOLWINDOW = 0x80;
         
         private static AuxiliaryWindow _instance;
         bool is_show = false;

@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics;
-using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Media;
 
@@ -12,18 +11,6 @@ namespace SEGameTool
     /// </summary>
     public partial class FPSWindow : Window
     {
-        [DllImport("USER32.DLL", EntryPoint = "SetWindowLong")]
-        [DefaultDllImportSearchPaths(DllImportSearchPath.System32)]
-        private static extern uint SetWindowLong(IntPtr hwnd, int nIndex, uint dwNewLong);
-
-        [DllImport("USER32.DLL", EntryPoint = "GetWindowLong")]
-        [DefaultDllImportSearchPaths(DllImportSearchPath.System32)]
-        private static extern uint GetWindowLong(IntPtr hwnd, int nIndex);
-
-        private const int WS_EX_TRANSPARENT = 0x20;
-        private const int GWL_EXSTYLE = -20;
-        private const int WS_EX_TOOLWINDOW = 0x80;
-
         private static FPSWindow _instance;
         bool is_show = false;
         int frames = 0;
@@ -54,8 +41,9 @@ namespace SEGameTool
             this.SourceInitialized += (s, e) =>
             {
                 var windowHandle = new System.Windows.Interop.WindowInteropHelper(this).Handle;
-                uint extendedStyle = GetWindowLong(windowHandle, GWL_EXSTYLE);
-                SetWindowLong(windowHandle, GWL_EXSTYLE, extendedStyle | WS_EX_TRANSPARENT | WS_EX_TOOLWINDOW);
+                // The same click-through styles as the aim overlay, through its window calls.
+                uint extendedStyle = AuxiliaryWindow.GetWindowLong(windowHandle, AuxiliaryWindow.GWL_EXSTYLE);
+                AuxiliaryWindow.SetWindowLong(windowHandle, AuxiliaryWindow.GWL_EXSTYLE, extendedStyle | AuxiliaryWindow.WS_EX_TRANSPARENT | AuxiliaryWindow.WS_EX_TOOLWINDOW);
             };
         }
 
