@@ -13,6 +13,9 @@ using ReactiveUI;
 using Splat;
 using Xunit;
 
+// The classes share Splat's Locator and MessageBus.Current, so they run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Galbetor.Tests.Core
 {
     /// <summary>
