@@ -1,6 +1,7 @@
 // Stand-in for the vendor engine SDK (LOEngineSDK.dll): the host side that GarriTra uses to start, stop and
 // message the phone-link engine (IxteTix). Transport: a named pipe per engine start; this side is the server,
-// its name goes to the engine in the environment variable LOENGINE_PIPE. Messages are UTF-8 text lines.
+// its name goes to the engine in the environment variable LOENGINE_PIPE, where LOEngineClient joins it. Messages are
+// UTF-8 text lines.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -22,7 +23,7 @@ namespace LOEngineSDK
     public class LOEngine
     {
         // Environment variable that hands the pipe name to the engine process.
-        private const string PipeVariable = "LOENGINE_PIPE";
+        internal const string PipeVariable = "LOENGINE_PIPE";
 
         private static readonly LOEngine _instance = new LOEngine();
 
