@@ -84,6 +84,7 @@ namespace IxteTix
             ic.StartGattServer();
             LegacyAp.Instance.emLegacyExist = LegacyAp.EmLegacyExist.LegacyAPExist_No;
             LegacyAp.Instance.WifiLegacyAPStart();
+            LOEngineManager.Instance.Start();
         }
 
         private void Icomm_OnReceiveConnectionRequest(Communication.Model.ConnectionTask task)
@@ -93,6 +94,7 @@ namespace IxteTix
                 _logger.Info($"zhj OnReceiveConnectionRequest task = {task}");
                 TransManager.Instance.isDisConnect = false;
                 AppManager.Instance.PhoneToWindowPop(task, 0);
+                LOEngineManager.Instance.SendConnectStatus(task);
             }));
         }
 
@@ -109,6 +111,7 @@ namespace IxteTix
                 TransManager.Instance.isAutoConnect = false;
                 task.ConnectState = EmConnState.Disconnected;
                 TransStateHolder.Instance.WorkState = EmWorkState.Idle;
+                LOEngineManager.Instance.SendConnectStatus(task);
 
                 _logger.Info($"zhj Icomm_OnReceiveDisConnectionRequest task = {task}");
             }));

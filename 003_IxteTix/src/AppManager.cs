@@ -1,3 +1,4 @@
+using Communication;
 using Communication.Model;
 using NLog;
 
@@ -21,7 +22,7 @@ namespace IxteTix
 
         /// <summary>
         /// Shows the pop-up for a phone's request (call on the UI thread). An accepted phone becomes the
-        /// connected, selected entry of the device list.
+        /// connected, selected entry of the device list; GarriTra is told the answer.
         /// </summary>
         public void PhoneToWindowPop(ConnectionTask task, int type)
         {
@@ -30,10 +31,21 @@ namespace IxteTix
             pop.Closed += (s, e) =>
             {
                 _logger.Info($"PhoneToWindowPop accepted = {pop.Accepted} task = {task}");
+                if (task.ConnectState != EmConnState.Connecting)
+                {
+                    // the phone left while the pop-up was open
+                    return;
+                }
                 if (pop.Accepted)
                 {
+                    task.ConnectState = EmConnState.Connected;
                     SearchDeviceWindow.GetInstance().SetConnectedShareEndUser(task);
                 }
+                else
+                {
+                    task.ConnectState = EmConnState.Disconnected;
+                }
+                LOEngineManager.Instance.SendConnectStatus(task);
             };
             pop.Show();
         }

@@ -1,5 +1,6 @@
 using Communication.Model;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 
@@ -30,6 +31,15 @@ namespace IxteTix
         {
             InitializeComponent();
             DeviceList.ItemsSource = users;
+        }
+
+        /// <summary>
+        /// Closing the list only hides it, so that GarriTra can show it again.
+        /// </summary>
+        protected override void OnClosing(CancelEventArgs e)
+        {
+            e.Cancel = true;
+            Hide();
         }
 
         /// <summary>

@@ -6,6 +6,7 @@ namespace Communication.Model
     public enum EmConnState
     {
         Disconnected,
-        Connecting
+        Connecting,
+        Connected
     }
 }
