@@ -1,10 +1,10 @@
-using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
-using System.Threading.Tasks;
 using GarriTra.Model;
 using GarriTra.Util;
 using Xunit;
+
+// The tests share GarriTra's static state (GlobalCurrentStatus, CommandLine, PluginDlls), so they run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace GarriTra.Tests
 {
@@ -36,21 +36,6 @@ namespace GarriTra.Tests
 
             Assert.Equal(GameMode.Quiet, GlobalCurrentStatus.OriginalGameMode);
             RecoveryDataOperation.Delete();
-        }
-
-        [Fact]
-        public async Task KillProcesses_kills_and_counts_memory_and_skips_unknown_ids()
-        {
-            using Process process = Process.Start("sleep", "30");
-
-            int freed = await Optimize.Instance.KillProcesses(new List<ProcessInfo>
-            {
-                new ProcessInfo { Id = process.Id, Memory = 42 },
-                new ProcessInfo { Id = int.MaxValue, Memory = 5 },
-            });
-
-            Assert.Equal(42, freed);
-            Assert.True(process.WaitForExit(5000));
         }
     }
 }

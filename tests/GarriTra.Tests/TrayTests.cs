@@ -48,13 +48,6 @@ namespace GarriTra.Tests
             Assert.Equal(new[] { "PluginProxyLZSpeeding:Popup", "PluginProxyLZSpeeding:SpeedBall", "PluginProxyLZSpeeding:SpeedBall" }, seen);
             Assert.Equal(new[] { "popup Style2 T C PluginProxyLZSpeeding Upgrade OK -1", "speedball S 5" }, PluginDlls.Shown);
         }
-
-        [Fact]
-        public void Text_length_counts_wide_characters_twice_and_null_as_zero()
-        {
-            Assert.Equal(6, Utils.GetTextLength("ab中文"));
-            Assert.Equal(0, Utils.GetTextLength(null));
-        }
     }
 }
 

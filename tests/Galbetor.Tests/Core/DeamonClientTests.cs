@@ -83,9 +83,24 @@ namespace Galbetor.Tests.Core
             return items;
         }
 
-        private static T Take<T>(BlockingCollection<T> items)
+        private static Task WriteAsync(Stream server, byte[] bytes)
         {
-            Assert.True(items.TryTake(out var item, Wait), "no message arrived");
+            return server.WriteAsync(bytes).AsTask().WaitAsync(Wait);
+        }
+
+        /// <summary>
+        /// The next item (that <paramref name="match"/> accepts), or a failure once the wait is over.
+        /// </summary>
+        private static T Take<T>(BlockingCollection<T> items, Predicate<T> match = null)
+        {
+            var until = DateTime.UtcNow + Wait;
+            T item = default;
+            do
+            {
+                var left = until - DateTime.UtcNow;
+                Assert.True(left > TimeSpan.Zero && items.TryTake(out item, left), "no message arrived");
+            }
+            while (match != null && !match(item));
             return item;
         }
 
@@ -104,21 +119,21 @@ namespace Galbetor.Tests.Core
                 Assert.Equal("/version", (string)version["path"]);
                 Assert.Equal("pipe-1.0", (string)version["schema"]);
 
-                await server.WriteAsync(Frame("{\"path\":\"/version\",\"content\":{\"interface\":3}}"));
+                await WriteAsync(server, Frame("{\"path\":\"/version\",\"content\":{\"interface\":3}}"));
                 Assert.Equal("/devices", (string)(await ReadFrameAsync(server))["path"]);
 
-                await server.WriteAsync(Frame("{\"path\":\"/devices\",\"content\":[{\"devicePath\":\"p1\",\"modelName\":\"M600\",\"session\":\"hs-1\",\"deviceMode\":true}]}"));
+                await WriteAsync(server, Frame("{\"path\":\"/devices\",\"content\":[{\"devicePath\":\"p1\",\"modelName\":\"M600\",\"session\":\"hs-1\",\"deviceMode\":true}]}"));
                 var device = Take(arrivals);
                 Assert.Equal(("p1", "M600", "hs-1"), (device.DevicePath, device.ModelName, device.Session));
                 Assert.True(device.Extra["deviceMode"].ToObject<bool>());
                 Assert.Equal(1, MainWindowsViewModel.DeviceList);
 
-                await server.WriteAsync(Frame("{\"path\":\"/m600/sync\",\"session\":\"hs-1\",\"content\":{\"profile_flash_count\":2}}"));
-                var sync = messages.GetConsumingEnumerable().First(m => m.Path == "/m600/sync");
+                await WriteAsync(server, Frame("{\"path\":\"/m600/sync\",\"session\":\"hs-1\",\"content\":{\"profile_flash_count\":2}}"));
+                var sync = Take(messages, m => m.Path == "/m600/sync");
                 Assert.Equal(("hs-1", "request-response"), (sync.Session, sync.Category));
                 Assert.Equal(2, (int)sync.Content["profile_flash_count"]);
 
-                await server.WriteAsync(Frame("{\"path\":\"/event/device_remove\",\"content\":{\"devicePath\":\"p1\",\"modelName\":\"M600\",\"session\":\"hs-1\"}}"));
+                await WriteAsync(server, Frame("{\"path\":\"/event/device_remove\",\"content\":{\"devicePath\":\"p1\",\"modelName\":\"M600\",\"session\":\"hs-1\"}}"));
                 Assert.Equal("hs-1", Take(removals));
             }
         }
@@ -150,7 +165,7 @@ namespace Galbetor.Tests.Core
                 var longText = new string('x', 40000);
                 var frames = Frame("{\"path\":\"/k300/event/light\",\"session\":\"fr-1\",\"content\":{\"light_packet\":\"" + longText + "\"}}")
                     .Concat(Frame("{\"path\":\"/k300/event/key\",\"session\":\"fr-1\",\"content\":{}}")).ToArray();
-                await server.WriteAsync(frames);
+                await WriteAsync(server, frames);
 
                 var first = Take(messages);
                 Assert.Equal("/k300/event/light", first.Path);

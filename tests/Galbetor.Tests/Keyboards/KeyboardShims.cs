@@ -1,8 +1,7 @@
 // Minimal shims for the WPF names the linked keyboard files use (the test runs on plain
-// net10.0), plus the K500 client members Protocol.Profile reads and a temp-folder CommonPath.
+// net10.0), plus the K500 client members Protocol.Profile reads.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Windows.Media;
 
 namespace System.Windows
@@ -71,17 +70,6 @@ namespace Galbetor.UI.KeyLayout
         public static void Invoke(this System.Windows.Threading.Dispatcher dispatcher, Action action)
         {
             action();
-        }
-    }
-}
-
-namespace Galbetor.Utility
-{
-    internal static class CommonPath
-    {
-        public static string GetFilePath(string fileName, string sub = null)
-        {
-            return Path.Combine(Path.GetTempPath(), fileName);
         }
     }
 }
