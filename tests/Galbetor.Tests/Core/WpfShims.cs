@@ -37,6 +37,11 @@ namespace System.Windows.Threading
         public void BeginInvoke(DispatcherPriority priority, Delegate method)
         {
         }
+
+        public void Invoke(Action action)
+        {
+            action();
+        }
     }
 }
 
@@ -50,13 +55,6 @@ namespace Galbetor
     public class MainWindowsViewModel
     {
         public static int DeviceList { get; set; }
-    }
-}
-
-namespace Galbetor.UI
-{
-    internal static class Placeholder
-    {
     }
 }
 

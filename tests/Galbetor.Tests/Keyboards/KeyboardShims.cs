@@ -1,6 +1,5 @@
 // Minimal shims for the WPF names the linked keyboard files use (the test runs on plain
 // net10.0), plus the K500 client members Protocol.Profile reads.
-using System;
 using System.Collections.Generic;
 using System.Windows.Media;
 
@@ -60,17 +59,6 @@ namespace CustomRoundedCornersPolygon
         public double ArcRoundness { get; set; }
         public bool IsClosed { get; set; }
         public Geometry Data => new Geometry();
-    }
-}
-
-namespace Galbetor.UI.KeyLayout
-{
-    internal static class DispatcherShim
-    {
-        public static void Invoke(this System.Windows.Threading.Dispatcher dispatcher, Action action)
-        {
-            action();
-        }
     }
 }
 
