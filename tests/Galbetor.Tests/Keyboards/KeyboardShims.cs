@@ -1,8 +1,6 @@
 // Minimal shims for the WPF names the linked keyboard files use (the test runs on plain
-// net10.0), plus the K500 client members Protocol.Profile reads and a temp-folder CommonPath.
-using System;
+// net10.0), plus the K500 client members Protocol.Profile reads.
 using System.Collections.Generic;
-using System.IO;
 using System.Windows.Media;
 
 namespace System.Windows
@@ -61,28 +59,6 @@ namespace CustomRoundedCornersPolygon
         public double ArcRoundness { get; set; }
         public bool IsClosed { get; set; }
         public Geometry Data => new Geometry();
-    }
-}
-
-namespace Galbetor.UI.KeyLayout
-{
-    internal static class DispatcherShim
-    {
-        public static void Invoke(this System.Windows.Threading.Dispatcher dispatcher, Action action)
-        {
-            action();
-        }
-    }
-}
-
-namespace Galbetor.Utility
-{
-    internal static class CommonPath
-    {
-        public static string GetFilePath(string fileName, string sub = null)
-        {
-            return Path.Combine(Path.GetTempPath(), fileName);
-        }
     }
 }
 
