@@ -144,10 +144,12 @@ namespace Galbetor
             {
                 return;
             }
+            // The list's two-way binding clears SelectedDevice on removal, so read it first.
+            bool wasSelected = ReferenceEquals(SelectedDevice, item);
             Devices.Remove((ReactiveObject)item);
             MsgDeviceList.RemoveAll(d => d.Session == session);
             (item as IDisposable)?.Dispose();
-            if (ReferenceEquals(SelectedDevice, item))
+            if (wasSelected)
             {
                 SelectedDevice = Devices.FirstOrDefault();
             }

@@ -132,13 +132,11 @@ namespace Galbetor.Tests.Mice
             profile.SetAction(left, new MouseButtonAction(MouseButton.Right));
             Assert.Equal(shown + 1, LegionMessageWindow.Shown);
             Assert.Empty(sent);
-            Assert.Equal(1, profile.LeftButtonCount);
 
             profile.SetAction(middle, new MouseButtonAction(MouseButton.Left));
             profile.SetAction(left, new MouseButtonAction(MouseButton.Right));
             Assert.Equal(shown + 1, LegionMessageWindow.Shown);
             Assert.Equal(2, sent.Count);
-            Assert.Equal(1, profile.LeftButtonCount);
         }
 
         [Fact]

@@ -116,12 +116,12 @@ namespace Galbetor.Module.K300
             if (CurrentConfiguration == null)
             {
                 CurrentConfiguration = new Configuration();
-                BaseModel.EnableOpeartion(configurationCollection, CurrentConfiguration);
+                configurationCollection.EnableOpeartion(CurrentConfiguration);
                 CurrentConfiguration.Upsert();
             }
             else
             {
-                BaseModel.EnableOpeartion(configurationCollection, CurrentConfiguration);
+                configurationCollection.EnableOpeartion(CurrentConfiguration);
             }
             // Registered under the same "K300_{layout}" key as the database, but as a different
             // service type.
@@ -256,7 +256,7 @@ namespace Galbetor.Module.K300
 
             foreach (var obj in ProfilesCollection.FindAll())
             {
-                BaseModel.EnableOpeartion(ProfilesCollection, obj);
+                ProfilesCollection.EnableOpeartion(obj);
                 var item = new DeviceProfileItemViewModel(this, new ProfileViewModel(obj, this),
                     obj.ProfileName,
                     DeviceViewModel.SelectProfileCommand, DeviceViewModel.DeleteProfileCommand, DeviceViewModel.RenameProfileCommand);
@@ -469,7 +469,7 @@ namespace Galbetor.Module.K300
                 ProfileName = name,
                 ProfileRawPacket = DefaultProfileData
             };
-            BaseModel.EnableOpeartion(ProfilesCollection, profileRaw);
+            ProfilesCollection.EnableOpeartion(profileRaw);
             profileRaw.Upsert();
 
             return new DeviceProfileItemViewModel(this, new ProfileViewModel(profileRaw, this), name,

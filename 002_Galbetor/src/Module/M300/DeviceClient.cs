@@ -88,16 +88,6 @@ namespace Galbetor.Module.M300
 
         protected int LeftButton;
 
-        /// <summary>
-        /// Keeps the left-click count of the profile in use and tells the listeners whether one
-        /// more left button may be remapped.
-        /// </summary>
-        internal void UpdateLeftButton(int count)
-        {
-            LeftButton = count;
-            Bus.SendMessage(LeftButton > 1, "CanSetLeftButton");
-        }
-
         public DeviceClient(PrimitiveDevice device) : base(device)
         {
             // Resolves the database registered in InitDeviceClient, so InitDeviceClient must run
@@ -464,7 +454,6 @@ namespace Galbetor.Module.M300
         {
             if (profile.Detail is ProfileViewModel profileRaw)
             {
-                UpdateLeftButton(profileRaw.Profile.LeftButtonCount);
                 IDeamonClient Client = Locator.Current.GetService<IDeamonClient>();
                 // The active id is persisted before the send. So the database marks this profile
                 // active even if the write to the device does not complete, and the next sync

@@ -49,16 +49,6 @@ namespace Galbetor.Module.M500
 
         private int LeftButton;
 
-        /// <summary>
-        /// Keeps the left-click count of the profile in use and tells the listeners whether one
-        /// more left button may be remapped.
-        /// </summary>
-        internal void UpdateLeftButton(int count)
-        {
-            LeftButton = count;
-            Bus.SendMessage(LeftButton > 1, "CanSetLeftButton");
-        }
-
         public static string SupportedDeviceModule()
         {
             return "M500";
@@ -677,7 +667,6 @@ namespace Galbetor.Module.M500
         {
             if (profile.Detail is ProfileViewModel view)
             {
-                UpdateLeftButton(view.Profile.LeftButtonCount);
                 if (view.Profile.ProfileHardwareIndex != 3)
                 {
                     CurrentConfiguration.ActivedProfile = null;

@@ -149,24 +149,6 @@ namespace Galbetor.Module.M500
         /// </summary>
         public ReactiveCommand<Unit, Unit> CommandStartTuning { get; }
 
-        /// <summary>
-        /// Last value of "CanSetLeftButton": whether more than one button does a left click.
-        /// </summary>
-        public bool CanSetLeftButton
-        {
-            get => _CanSetLeftButton;
-            set => this.RaiseAndSetIfChanged(ref _CanSetLeftButton, value);
-        }
-
-        /// <summary>
-        /// Last value of "CanDeleteProfile".
-        /// </summary>
-        public bool CanDeleteProfile
-        {
-            get => _CanDeleteProfile;
-            set => this.RaiseAndSetIfChanged(ref _CanDeleteProfile, value);
-        }
-
         public ProfileViewModel(ProfileRaw profile_raw, DeviceClient deviceClient, PrimitiveDevice device, int hwIndex) : base(deviceClient)
         {
             ProfileRaw = profile_raw;
@@ -236,7 +218,6 @@ namespace Galbetor.Module.M500
                     if (param.Profile?.Detail != this) return;
                     Logger.Trace("ChangeKeyAction in {2}: {0} to {1}", param.DeviceButtonAction.DefaultAction.Name, param.BareButtonAction.Name, ProfileName);
                     Profile.SetAction(param.DeviceButtonAction, param.BareButtonAction);
-                    deviceClient.UpdateLeftButton(Profile.LeftButtonCount);
                 })
                 .DisposeWith(Disposables);
 
@@ -250,11 +231,6 @@ namespace Galbetor.Module.M500
                     this.RaiseAndSetIfChanged(ref _DPIActiveIndex, param.Index, nameof(DPIActiveIndex));
                 })
                 .DisposeWith(Disposables);
-
-            bus.Listen<bool>("CanSetLeftButton").ObserveOn(RxApp.MainThreadScheduler)
-                .Subscribe(can => CanSetLeftButton = can).DisposeWith(Disposables);
-            bus.Listen<bool>("CanDeleteProfile").ObserveOn(RxApp.MainThreadScheduler)
-                .Subscribe(can => CanDeleteProfile = can).DisposeWith(Disposables);
         }
 
         void SetDPI(int index, int value, string name)
@@ -308,8 +284,6 @@ namespace Galbetor.Module.M500
         int _DPIActiveIndex;
         int _DPILevel;
         int _ReportRate;
-        bool _CanSetLeftButton;
-        bool _CanDeleteProfile = true;
 
         private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
     }

@@ -50,15 +50,6 @@ namespace Galbetor.Module.M600 {
 
         protected int LeftButton = 0;
 
-        /// <summary>
-        /// Keeps the left-click count of the profile in use and tells the listeners whether one
-        /// more left button may be remapped.
-        /// </summary>
-        internal void UpdateLeftButton(int count) {
-            LeftButton = count;
-            Bus.SendMessage(LeftButton > 1, "CanSetLeftButton");
-        }
-
         protected DispatcherTimer batteryTimer = null;
         protected DispatcherTimer connectionTimer = null;
         protected int batteryReadCount = 0;
@@ -550,7 +541,6 @@ namespace Galbetor.Module.M600 {
 
         public override void WriteCurrentProfileToDevice(IRoutableDeviceProfile profile) {
             if (profile.Detail is ProfileViewModel detail) {
-                UpdateLeftButton(detail.Profile.LeftButtonCount);
                 var Daemon = Locator.Current.GetService<IDeamonClient>();
                 // The profile is marked active and saved before the send, so a later sync compares
                 // against this profile.

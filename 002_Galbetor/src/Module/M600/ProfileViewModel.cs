@@ -184,24 +184,6 @@ namespace Galbetor.Module.M600
         }
         #endregion
 
-        /// <summary>
-        /// Last value of "CanSetLeftButton": whether more than one button does a left click.
-        /// </summary>
-        public bool CanSetLeftButton
-        {
-            get => _CanSetLeftButton;
-            set => this.RaiseAndSetIfChanged(ref _CanSetLeftButton, value);
-        }
-
-        /// <summary>
-        /// Last value of "CanDeleteProfile".
-        /// </summary>
-        public bool CanDeleteProfile
-        {
-            get => _CanDeleteProfile;
-            set => this.RaiseAndSetIfChanged(ref _CanDeleteProfile, value);
-        }
-
         public ProfileViewModel(ProfileRaw profile_raw, DeviceClient deviceClient, PrimitiveDevice device) : base(deviceClient)
         {
             ProfileRaw = profile_raw;
@@ -281,7 +263,6 @@ namespace Galbetor.Module.M600
                     if (param.Profile?.Detail != this) return;
                     Logger.Trace("ChangeKeyAction in {2}: {0} to {1}", param.DeviceButtonAction.DefaultAction.Name, param.BareButtonAction.Name, ProfileName);
                     Profile.SetAction(param.DeviceButtonAction, param.BareButtonAction);
-                    deviceClient.UpdateLeftButton(Profile.LeftButtonCount);
                 })
                 .DisposeWith(Disposables);
 
@@ -295,11 +276,6 @@ namespace Galbetor.Module.M600
                     this.RaiseAndSetIfChanged(ref _DPIActiveIndex, param.Index, nameof(DPIActiveIndex));
                 })
                 .DisposeWith(Disposables);
-
-            bus.Listen<bool>("CanSetLeftButton").ObserveOn(RxApp.MainThreadScheduler)
-                .Subscribe(can => CanSetLeftButton = can).DisposeWith(Disposables);
-            bus.Listen<bool>("CanDeleteProfile").ObserveOn(RxApp.MainThreadScheduler)
-                .Subscribe(can => CanDeleteProfile = can).DisposeWith(Disposables);
         }
 
         void SetDPI(int index, int value, string name)
@@ -379,8 +355,6 @@ namespace Galbetor.Module.M600
         int _DPIActiveIndex;
         int _DPILevel;
         int _ReportRate;
-        bool _CanSetLeftButton;
-        bool _CanDeleteProfile = true;
 
         private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
     }

@@ -5,8 +5,7 @@ using Galbetor.UI.Macro;
 namespace Galbetor.UI.KeyAction
 {
     /// <summary>
-    /// A button action that plays a macro. Raw is the matrix entry it was read from (null for a
-    /// macro chosen in the menus).
+    /// A button action that plays a macro.
     /// </summary>
     public class MacroAction : IBareButtonAction
     {
@@ -16,7 +15,6 @@ namespace Galbetor.UI.KeyAction
         public MacroAction(MacroManager manager, byte[] raw, MacroModel data, object extra = null)
         {
             Manager = manager;
-            Raw = raw;
             MacroData = data;
             Name = data?.Name;
         }
@@ -30,11 +28,6 @@ namespace Galbetor.UI.KeyAction
         /// The macro.
         /// </summary>
         public MacroModel MacroData { get; }
-
-        /// <summary>
-        /// The device bytes the macro was read from.
-        /// </summary>
-        public byte[] Raw { get; }
 
         /// <summary>
         /// The macro's display name.

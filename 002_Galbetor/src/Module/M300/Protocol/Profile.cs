@@ -67,7 +67,7 @@ namespace Galbetor.Module.M300.Protocol
         /// Counts the key-matrix slots bound to left click. It is filled during parsing, and
         /// SetAction keeps it at one or more.
         /// </summary>
-        internal int LeftButtonCount = 0;
+        int LeftButtonCount = 0;
         DeviceClient CurrentDeviceClient;
 
         static readonly NLog.Logger Logger = NLog.LogManager.GetCurrentClassLogger();

@@ -50,7 +50,7 @@ namespace Galbetor.Module.M500.Protocol
         public readonly byte ProfileHardwareIndex;
         private ProfileRaw ProfileRaw;
         private byte[] Reserved1;
-        internal int LeftButtonCount = 0;
+        private int LeftButtonCount = 0;
         public ISet<IDeviceButtonAction> DeviceMatrix;
         private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
         private DeviceClient CurrentDeviceClient;

@@ -191,7 +191,7 @@ namespace Galbetor.Module.M600.Protocol
         /// Number of buttons currently assigned left click (scancode 0x00), first counted in
         /// ParseKeyMatrix.
         /// </summary>
-        internal int LeftButtonCount = 0;
+        int LeftButtonCount = 0;
 
         /// <summary>
         /// Refuses any change that would leave no button on left click, and shows a message

@@ -16,15 +16,9 @@ namespace Galbetor.UI.KeyAction.Keyboard
         /// </summary>
         public DeviceButtonAction(int deviceOffset, IBareButtonAction current, IBareButtonAction defaultAction)
         {
-            DeviceOffset = deviceOffset;
             _CurrentAction = current;
             DefaultAction = defaultAction;
         }
-
-        /// <summary>
-        /// The button's offset in the device's own numbering.
-        /// </summary>
-        public int DeviceOffset { get; }
 
         /// <summary>
         /// The action the button returns to.
