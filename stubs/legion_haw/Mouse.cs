@@ -24,7 +24,6 @@ namespace LegionHaw
         private readonly byte[] DefaultKeys;
         private readonly ushort[] DefaultDpi;
         private readonly DateTime Started = DateTime.Now;
-        private readonly Random Sensor = new Random();
 
         private byte[][] Profiles;
         private List<byte[]>[] Macros;
@@ -237,18 +236,24 @@ namespace LegionHaw
         }
 
         /// <summary>
-        /// Calibrates to the "surface": a reading taken a few seconds later is stored as the current profile's
-        /// surface value (thresh high byte, min sq low byte) and reported with surface_finished.
+        /// Calibrates to the surface the mouse lies on, the "surface" value of its legion_haw.json entry: false
+        /// fails, a number is the reading (0x0800 when absent). A few seconds later a reading is stored as the
+        /// current profile's surface value (thresh high byte, min sq low byte); surface_finished reports the result.
         /// </summary>
         private void StartSurfaceTuning(Action<string, JToken> notify)
         {
+            var surface = Entry["surface"];
             Task.Run(async () =>
             {
                 await Task.Delay(3000);
-                int thresh;
+                if (surface?.Type == JTokenType.Boolean && !surface.ToObject<bool>())
+                {
+                    notify("surface_finished", new JObject(new JProperty("status", false)));
+                    return;
+                }
+                int thresh = surface?.Type == JTokenType.Integer ? surface.ToObject<int>() : 0x0800;
                 lock (this)
                 {
-                    thresh = Sensor.Next(0x0300, 0x0D00);
                     var profile = Profiles[CurrentIndex];
                     profile[RateOffset + 10] = (byte)(thresh >> 8);
                     profile[RateOffset + 11] = (byte)thresh;

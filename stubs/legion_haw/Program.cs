@@ -5,6 +5,10 @@
 // memory and answers the client's requests from them, so Galbetor can run without the devices.
 // Frame (both directions, little-endian): u32 magic 67572001, u16 version 1, u16 length, then length bytes of
 // UTF-8 JSON ({schema, path, method, category, session, content}); one frame per write.
+// What a device does by itself is typed into its console, one line "<path> <json content>", and sent to the client
+// as an event, e.g. "/m500/DPIchanged {"profile_id":0,"index":2,"x":32,"y":32}" (the session is that of the present
+// device of the path's model) or "/event/device_remove {"session":"m600-0"}" ("/event/device_arrival" and
+// "/event/device_remove" name the device by its legion_haw.json entry and add it to or drop it from "/devices").
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -23,20 +27,11 @@ namespace LegionHaw
         public const string PipeName = "f0d02b6937e237dc94397fe73799e94c";
 
         /// <summary>
-        /// Options: --service (accepted, the way Galbetor starts it), --settings &lt;file&gt; (default legion_haw.json
-        /// beside the program). A second copy exits at once, so Galbetor reuses a running service.
+        /// Options: --service (accepted, the way Galbetor starts it). A second copy exits at once, so Galbetor
+        /// reuses a running service.
         /// </summary>
         private static int Main(string[] args)
         {
-            var settingsPath = Path.Combine(AppContext.BaseDirectory, "legion_haw.json");
-            for (int i = 0; i < args.Length - 1; i++)
-            {
-                if (args[i] == "--settings")
-                {
-                    settingsPath = args[i + 1];
-                }
-            }
-
             using var single = new Mutex(true, "Global\\legion_haw_" + PipeName, out bool createdNew);
             if (!createdNew)
             {
@@ -44,12 +39,14 @@ namespace LegionHaw
                 return 0;
             }
 
-            var devices = Device.Load(settingsPath);
+            var devices = Device.Load(Path.Combine(AppContext.BaseDirectory, "legion_haw.json"));
             foreach (var device in devices)
             {
                 Console.WriteLine("legion_haw: {0} at {1}, session {2}", device.ModelName, device.DevicePath, device.Session);
             }
-            new Server(devices).RunAsync().GetAwaiter().GetResult();
+            var server = new Server(devices);
+            new Thread(server.ReadConsole) { IsBackground = true }.Start();
+            server.RunAsync().GetAwaiter().GetResult();
             return 0;
         }
     }
@@ -59,14 +56,92 @@ namespace LegionHaw
     /// </summary>
     internal class Server
     {
-        private readonly IList<Device> Devices;
+        private readonly IList<Device> Known;
+        private readonly List<Device> Devices;
+        private readonly List<Connection> Connections = new List<Connection>();
 
         /// <summary>
-        /// Serves the given devices to every client.
+        /// Serves the given devices to every client; all of them are plugged in at start.
         /// </summary>
         public Server(IList<Device> devices)
         {
-            Devices = devices;
+            Known = devices;
+            Devices = devices.ToList();
+        }
+
+        /// <summary>
+        /// Sends each console line "&lt;path&gt; &lt;json content&gt;" to every client as an event (see the top of
+        /// this file), until the console closes.
+        /// </summary>
+        public void ReadConsole()
+        {
+            string line;
+            while ((line = Console.ReadLine()) != null)
+            {
+                try
+                {
+                    Input(line.Trim());
+                }
+                catch (JsonException ex)
+                {
+                    Console.WriteLine("legion_haw: bad JSON: {0}", ex.Message);
+                }
+            }
+        }
+
+        private void Input(string line)
+        {
+            if (line.Length == 0)
+            {
+                return;
+            }
+            int space = line.IndexOf(' ');
+            var path = space < 0 ? line : line.Substring(0, space);
+            var content = space < 0 ? new JObject() : JToken.Parse(line.Substring(space + 1));
+            string session = "*";
+            lock (Devices)
+            {
+                if (path == "/event/device_arrival" || path == "/event/device_remove")
+                {
+                    // The device whose entry holds every key of the content, e.g. {"session":"m600-0"}.
+                    var device = Known.FirstOrDefault(d => content is JObject wanted
+                        && wanted.Properties().All(p => JToken.DeepEquals(d.Describe()[p.Name], p.Value)));
+                    if (device == null)
+                    {
+                        Console.WriteLine("legion_haw: no device in legion_haw.json matches {0}", content.ToString(Formatting.None));
+                        return;
+                    }
+                    Devices.Remove(device);
+                    if (path == "/event/device_arrival")
+                    {
+                        Devices.Add(device);
+                        content = device.Describe();
+                    }
+                    else
+                    {
+                        content = new JObject(new JProperty("devicePath", device.DevicePath), new JProperty("modelName", device.ModelName),
+                            new JProperty("session", device.Session));
+                    }
+                }
+                else
+                {
+                    var model = path.Split('/').ElementAtOrDefault(1);
+                    var device = Devices.FirstOrDefault(d => string.Equals(d.ModelName, model, StringComparison.OrdinalIgnoreCase));
+                    if (device == null)
+                    {
+                        Console.WriteLine("legion_haw: no {0} device plugged in", model);
+                        return;
+                    }
+                    session = device.Session;
+                }
+            }
+            lock (Connections)
+            {
+                foreach (var connection in Connections)
+                {
+                    connection.Send(path, session, content, true);
+                }
+            }
         }
 
         /// <summary>
@@ -81,6 +156,10 @@ namespace LegionHaw
                     NamedPipeServerStream.MaxAllowedServerInstances, PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
                 await pipe.WaitForConnectionAsync();
                 var connection = new Connection(pipe);
+                lock (Connections)
+                {
+                    Connections.Add(connection);
+                }
                 _ = Task.Run(() => ServeAsync(connection));
             }
         }
@@ -106,6 +185,10 @@ namespace LegionHaw
             catch (IOException)
             {
             }
+            lock (Connections)
+            {
+                Connections.Remove(connection);
+            }
             connection.Close();
             Console.WriteLine("legion_haw: client gone");
         }
@@ -121,13 +204,20 @@ namespace LegionHaw
                     connection.Send("/version", "*", new JObject(new JProperty("interface", 3)), false);
                     return;
                 case "/devices":
-                    connection.Send("/devices", "*", new JArray(Devices.Select(d => d.Describe())), false);
+                    lock (Devices)
+                    {
+                        connection.Send("/devices", "*", new JArray(Devices.Select(d => d.Describe())), false);
+                    }
                     return;
                 case "/update":
                     // Nothing to update in a stand-in; the client reads no answer.
                     return;
             }
-            var device = Devices.FirstOrDefault(d => d.Session == session);
+            Device device;
+            lock (Devices)
+            {
+                device = Devices.FirstOrDefault(d => d.Session == session);
+            }
             if (device == null || path == null)
             {
                 Console.WriteLine("legion_haw: no device for session {0}", session);
@@ -208,8 +298,8 @@ namespace LegionHaw
         }
 
         /// <summary>
-        /// Sends {schema, path, method, category, session, content} as one frame. The client reads the length as
-        /// a signed 16-bit value, so a payload of 32768 bytes or more is not sent.
+        /// Sends {schema, path, method, category, session, content} as one frame. The client takes each read of
+        /// at most 65536 bytes as whole frames, so a longer frame is not sent.
         /// </summary>
         public void Send(string path, string session, JToken content, bool isEvent)
         {
@@ -221,7 +311,7 @@ namespace LegionHaw
                 new JProperty("session", session),
                 new JProperty("content", content));
             var payload = Utf8.GetBytes(message.ToString(Formatting.None));
-            if (payload.Length > short.MaxValue)
+            if (8 + payload.Length > 65536)
             {
                 Console.WriteLine("legion_haw: {0} is {1} bytes, too long for the client; not sent", path, payload.Length);
                 return;
