@@ -284,6 +284,7 @@ namespace Galbetor.Module.K300
         public ProfileViewModel(ProfileRaw profile_raw, DeviceClient deviceClient) : base(deviceClient)
         {
             deviceClient.Switch_effect += DeviceClient_Switch_effect;
+            Disposable.Create(() => deviceClient.Switch_effect -= DeviceClient_Switch_effect).DisposeWith(Disposables);
 
             ProfileRaw = profile_raw;
             ProfileName = profile_raw.ProfileName;
