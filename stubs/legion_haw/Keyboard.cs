@@ -192,8 +192,6 @@ namespace LegionHaw
                     case 0x0E: return new byte[] { 0x0A, 0x02 };
                     case 0x13: return new byte[] { 0x08, 0x02 };
                     case 0x16: return new byte[] { 0x03, 0x02 };
-                    case 0x36: return new byte[] { 0x37, 0x00 };
-                    case 0x37: return new byte[] { 0x36, 0x00 };
                     case 0xE7: return new byte[] { 0x00, 0x0C };
                 }
             }

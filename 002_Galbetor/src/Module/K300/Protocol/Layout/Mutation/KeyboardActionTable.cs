@@ -137,8 +137,8 @@ namespace Galbetor.Module.K300.Protocol.Layout.Mutation
             { new KBAction(new byte[]{ 0x11 }, true), new byte[]{ 0x11, 0x00 } },
             { new KBAction(new byte[]{ 0x10 }, true), new byte[]{ 0x10, 0x00 } },
 
-            { new KBAction(new byte[]{ 0x36 }, true), new byte[]{ 0x37, 0x00 } },
-            { new KBAction(new byte[]{ 0x37 }, true), new byte[]{ 0x36, 0x00 } },
+            { new KBAction(new byte[]{ 0x36 }, true), new byte[]{ 0x36, 0x00 } },
+            { new KBAction(new byte[]{ 0x37 }, true), new byte[]{ 0x37, 0x00 } },
             { new KBAction(new byte[]{ 0x38 }, true), new byte[]{ 0x38, 0x00 } },
             { new KBAction(new byte[]{ 0xE5 }, true), new byte[]{ 0x20, 0x08 } },
             { new KBAction(new byte[]{ 0x52 }, true), new byte[]{ 0x52, 0x00 } },
