@@ -111,7 +111,7 @@ namespace Galbetor.Module.K500.Protocol
                         // 0: Release/Press -> 0x00 is Press; 0x10 is Release
                         // 1: Key -> Raw Scancode
                         // 2, 3: Interval -> Byte[] to Microseconds
-                        for (int j = offset + 4; j < (offset + 4 + 256); j += 4)
+                        for (int j = offset + 4; j < (offset + 256); j += 4)
                         {
                             // A zero key byte ends the macro. This is why unused space in an
                             // encoded block stays zero.
