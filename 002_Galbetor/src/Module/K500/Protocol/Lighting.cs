@@ -378,6 +378,10 @@ namespace Galbetor.Module.K500.Protocol
             {
                 return true;
             }
+            if (GetEffect() == GetEffectByName("breathing"))
+            {
+                return true;
+            }
             return false;
         }
 
