@@ -425,7 +425,12 @@ namespace Galbetor.Module.M500
                             {
                                 // The index from the device is used directly as a list position.
                                 // Any change made on the device also drops the saved-profile
-                                // selection.
+                                // selection. Slot 3 holds the saved profile already selected, so
+                                // it leaves the selection as it is.
+                                if (CurrentProfileIndex == 3)
+                                {
+                                    return;
+                                }
                                 DeviceViewModel.SetCurrentProfile(DeviceViewModel.Profiles[CurrentProfileIndex]);
                                 CurrentConfiguration.ActivedProfile = null;
                                 CurrentConfiguration.Updata();
