@@ -324,6 +324,7 @@ namespace Galbetor.Module.M500.Protocol
                             if (p == null)
                             {
                                 Logger.Fatal("Cannot get the macro data of {0} in M500", i);
+                                p = new byte[] { _rmb[1] };
                             }
                             // Skips the id byte. The rest is a flat list of steps, each a flag
                             // byte followed by its operand.
