@@ -234,6 +234,7 @@ namespace Galbetor.Module.M600 {
         /// </summary>
         private void CheckConnectionStatus(object sender, EventArgs e) {
             if (IsActive && Connected && (!LastConnected)) {
+                LastConnected = Connected;
                 batteryTimer.Stop();
                 batteryReadCount = 0;
                 batteryTimer.Interval = TimeSpan.FromMilliseconds(GetBatteryDelayMS());
