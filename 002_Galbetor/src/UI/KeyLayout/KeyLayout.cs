@@ -359,7 +359,7 @@ namespace Galbetor.UI.KeyLayout
                 rect.Offset(-ContentCanvas.Margin.Left, -ContentCanvas.Margin.Top);
                 // The area must exceed 100, so a click with a small jitter previews nothing. For
                 // example, 10x10 gives 100 and is ignored, while 11x10 gives 110 and previews.
-                if(rect.Width * rect.Height > 100)SetKeyButtonPreview(rect);
+                SetKeyButtonPreview(rect.Width * rect.Height > 100 ? rect : Rect.Empty);
             }
         }
 
@@ -385,6 +385,10 @@ namespace Galbetor.UI.KeyLayout
                         {
                             ButtonIsCheckedExtension.SetIsPreviewChecked(button.KeyButton, false);
                         }
+                    }
+                    else
+                    {
+                        ButtonIsCheckedExtension.SetIsPreviewChecked(button.KeyButton, false);
                     }
                 }
             }
