@@ -51,6 +51,7 @@ namespace Galbetor.UI.Update
                         // Only one read of up to 1024 bytes is examined. The version line must
                         // fall within the bytes that read returns, and r is the actual count.
                         byte[] data = new byte[1024];
+                        var readDone = new ManualResetEvent(false);
                         dataStream.BeginRead(data, 0, 1024, (ar) =>
                         {
                             if (ar.IsCompleted)
@@ -125,7 +126,9 @@ namespace Galbetor.UI.Update
                                     #endregion
                                 }
                             }
+                            readDone.Set();
                         }, (object)response);
+                        readDone.WaitOne();
                     }
                 }
                 catch (Exception _)
