@@ -163,6 +163,11 @@ namespace GarriTra
 
                     TrackEvent2(category, action, label, 0, listParams.Count, pPairs);
                     Marshal.FreeHGlobal(pPairs);
+                    foreach (var pair in listParams)
+                    {
+                        Marshal.FreeBSTR(pair.Key);
+                        Marshal.FreeBSTR(pair.Value);
+                    }
                     LogHelper.Log(string.Format("[LudpHelper] [TrackEvent] 数据打点成功：category = {0}, action = {1}, label = {2}, param_count = {3}: ", category, action, label, dicParams?.Count));
                 }
                 catch (Exception e)
