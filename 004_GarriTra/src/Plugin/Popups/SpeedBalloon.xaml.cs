@@ -27,6 +27,12 @@ namespace GarriTra.Plugin.Popups
             InitializeComponent();
             this.data = data;
             this.Loaded += SpeedBalloon_Loaded;
+            this.Unloaded += SpeedBalloon_Unloaded;
+        }
+
+        private void SpeedBalloon_Unloaded(object sender, RoutedEventArgs e)
+        {
+            PluginDlls.Instance.PluginEventDelegate -= Instance_PluginEventDelegate;
         }
 
         /// <summary>
@@ -35,6 +41,7 @@ namespace GarriTra.Plugin.Popups
         /// </summary>
         private void SpeedBalloon_Loaded(object sender, RoutedEventArgs e)
         {
+            PluginDlls.Instance.PluginEventDelegate -= Instance_PluginEventDelegate;
             PluginDlls.Instance.PluginEventDelegate += Instance_PluginEventDelegate;
             this.speedBall.DataContext = data;
             this.speedBall.Status = SpeedBallStatue.Progress;
