@@ -149,7 +149,7 @@ namespace Galbetor.Module.K300.Protocol
                         // Records are 4 bytes each, starting 4 bytes into the block: action (0x00
                         // press, 0x10 release), code, then a big-endian delay. The loop stops at
                         // the first record whose code byte is 0x00.
-                        for (var macro_data_offset = macro_addr + 4; macro_data_offset < (macro_addr + 4 + 256); macro_data_offset += 4)
+                        for (var macro_data_offset = macro_addr + 4; macro_data_offset < (macro_addr + 256); macro_data_offset += 4)
                         {
                             if (macros[macro_data_offset + 1] == 0x00)
                             {
