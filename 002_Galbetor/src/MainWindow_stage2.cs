@@ -354,6 +354,7 @@ namespace Galbetor
                     // Only one read of at most 1024 bytes is made, so the version line must arrive
                     // in that first chunk.
                     byte[] content = new byte[1024];
+                    var readDone = new System.Threading.ManualResetEvent(false);
 
                     // The callback runs on an I/O thread, so the UI change below is scheduled on
                     // the main thread.
@@ -432,7 +433,9 @@ namespace Galbetor
                                 break;
                             }
                         }
+                        readDone.Set();
                     }), response);
+                    readDone.WaitOne();
                 }
             }
             catch (Exception)
