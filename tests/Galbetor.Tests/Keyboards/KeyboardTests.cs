@@ -71,6 +71,24 @@ namespace Galbetor.Tests.Keyboards
         }
 
         [Fact]
+        public void K500Profile_FullMacroBlockReadsAllEntries()
+        {
+            var (device, _) = Connect(0);
+            var packet = K500PacketWithMacro(out _);
+            // 63 entries fill the block after its 4-byte header: press or release A, 50 ms.
+            for (int i = 0; i < 63; i++)
+            {
+                new byte[] { (byte)(i % 2 == 0 ? 0x00 : 0x10), 0x04, 0x00, 0x05 }.CopyTo(packet, 448 + 4 + i * 4);
+            }
+
+            var profile = ParseK500(packet, device);
+
+            var macro = (MacroAction)profile.KeyActions.GetKeyMatrix().Single(a => a.CurrentAction is MacroAction).CurrentAction;
+            Assert.Equal(126, macro.MacroData.MacroActionSequence.Count);
+            Assert.Equal(packet, profile.GetRawPacket());
+        }
+
+        [Fact]
         public void K500Remap_WritesKeyCodeAndMacroBlockIntoKeyMatrixPacket()
         {
             var (device, bus) = Connect(0);
@@ -205,6 +223,9 @@ namespace Galbetor.Tests.Keyboards
         public void KeyTables_DefaultFormMatchesFlaggedFormAndFindsEveryKey()
         {
             Assert.True(new KBAction(new byte[] { 0x29 }).Equals(new KBAction(new byte[] { 0x29 }, true)));
+            // K300's comma and period keep their own codes.
+            Assert.Equal(new byte[] { 0x36, 0x00 }, K3.Layout.Mutation.KeyboardActionTable.GetKeyMatrixRaw(new KBAction(new byte[] { 0x36 })));
+            Assert.Equal(new byte[] { 0x37, 0x00 }, K3.Layout.Mutation.KeyboardActionTable.GetKeyMatrixRaw(new KBAction(new byte[] { 0x37 })));
             // K500's 106 table is written without the flag; each key must still find its code.
             foreach (var key in K5.Protocol.Layout.Mutation.US106LayoutKeyboard.KeyMatrix.Where(k => k.KeyAction is KBAction))
             {

@@ -64,6 +64,15 @@ namespace Galbetor.Tests.Mice
             var (bytes, macros) = profile.GetRawPacket();
             Assert.Equal(packet, bytes);
             Assert.Equal(stored, Assert.Single(macros));
+
+            // An M500 onboard slot that names a macro the device holds no record for reads as an
+            // empty macro, and the profile still builds.
+            var packet5 = M5.DefaultProfile.Raw;
+            Array.Copy(new byte[] { 0xF2, 0x12, 0, 0, 0 }, 0, packet5, 32 + 5 * 2, 5);
+            var raw5 = new M5.ProfileRaw { ProfileRawPacket = packet5, ProfileMacroData = new List<byte[]>() };
+            var (bytes5, macros5) = new M5.Protocol.Profile(Connect<M5.DeviceClient>().Client, raw5, 2).GetRawPacket();
+            Assert.Equal(packet5, bytes5);
+            Assert.Equal(new byte[] { 0x12 }, Assert.Single(macros5));
         }
 
         [Fact]
