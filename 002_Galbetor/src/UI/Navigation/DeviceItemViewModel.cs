@@ -147,9 +147,7 @@ namespace Galbetor.UI.Navigation
                 var restoreConfirmWindow = new RestoreConfirmWindow(deviceClient.Disposables);
                 restoreConfirmWindow.Owner = Application.Current.MainWindow;
                 restoreConfirmWindow.ShowDialog();
-                var dr = restoreConfirmWindow.DialogResult;
-                const bool truev = true;
-                if (dr == truev)
+                if (restoreConfirmWindow.DialogResult == true)
                 {
                     deviceClient.RestoreToFactory();
                     // Reload runs off the UI thread, so the 2-second pause between remove and load
@@ -170,9 +168,7 @@ namespace Galbetor.UI.Navigation
                 newProfileWindow.Owner = Application.Current.MainWindow;
                 newProfileWindow.NameList = GetProfileNames();
                 newProfileWindow.ShowDialog();
-                var dr = newProfileWindow.DialogResult;
-                const bool truev = true;
-                if (dr == truev)
+                if (newProfileWindow.DialogResult == true)
                 {
                     IRoutableDeviceProfile rp = deviceClient.CreateProfile(newProfileWindow.TextProfileName.Text);
                     // A null result from the client leaves the list unchanged.
@@ -197,9 +193,7 @@ namespace Galbetor.UI.Navigation
                 var deleteProfileConfirmWindow = new DeleteProfileConfirmWindow(deviceClient.Disposables);
                 deleteProfileConfirmWindow.Owner = Application.Current.MainWindow;
                 deleteProfileConfirmWindow.ShowDialog();
-                var dr = deleteProfileConfirmWindow.DialogResult;
-                const bool truev = true;
-                if (dr == truev)
+                if (deleteProfileConfirmWindow.DialogResult == true)
                 {
                     // Order: device first, then list, then the detail is disposed once it has left
                     // the list.
@@ -221,9 +215,7 @@ namespace Galbetor.UI.Navigation
                 changeProfileNameWindow.TextProfileName.Text = p.ProfileName;
                 changeProfileNameWindow.MoveCaretEnd();
                 changeProfileNameWindow.ShowDialog();
-                var dr = changeProfileNameWindow.DialogResult;
-                const bool truev = true;
-                if (dr == truev && p.ProfileName != changeProfileNameWindow.TextProfileName.Text)
+                if (changeProfileNameWindow.DialogResult == true && p.ProfileName != changeProfileNameWindow.TextProfileName.Text)
                 {
                     // The local name changes before the device call.
                     p.ProfileName = changeProfileNameWindow.TextProfileName.Text;
