@@ -385,7 +385,7 @@ namespace Galbetor.Module.M500
                     {
                         // This is valid only for indexes 0 to 2, which are the three onboard
                         // entries added first.
-                        DeviceViewModel.SetCurrentProfile(DeviceViewModel.Profiles[(int)NewPacket.CurrentProfileIndex]);
+                        DeviceViewModel.SetCurrentProfile(DeviceViewModel.Profiles[NewPacket.CurrentProfileIndex]);
                         DeviceViewModel.ProfileLoadded();
                     }
                 });

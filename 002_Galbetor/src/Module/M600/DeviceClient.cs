@@ -537,7 +537,7 @@ namespace Galbetor.Module.M600 {
 
         protected int PackageCount(int count) {
             // Full 64-unit packages only, rounding down. Example: 130 gives 2 and 63 gives 0.
-            return (int)Math.Floor((double)count / 64.0);
+            return (int)Math.Floor(count / 64.0);
         }
 
         public override void WriteCurrentProfileToDevice(IRoutableDeviceProfile profile) {

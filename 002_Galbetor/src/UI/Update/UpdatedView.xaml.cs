@@ -127,7 +127,7 @@ namespace Galbetor.UI.Update
                                 }
                             }
                             readDone.Set();
-                        }, (object)response);
+                        }, response);
                         readDone.WaitOne();
                     }
                 }

@@ -50,7 +50,7 @@ namespace GarriTra.Plugin.Popups
             try
             {
                 var windowInteropHelper = new WindowInteropHelper(this);
-                int exStyle = (int)NativesApi.GetWindowLong(windowInteropHelper.Handle, GWL_EXSTYLE);
+                int exStyle = NativesApi.GetWindowLong(windowInteropHelper.Handle, GWL_EXSTYLE);
                 // OR keeps the extended styles already set. Adding the tool-window bit is what
                 // keeps the window out of the Alt+Tab list.
                 exStyle |= WS_EX_TOOLWINDOW;

@@ -289,7 +289,7 @@ namespace Galbetor.Module.K300.Protocol
 
                             macro_action_sequence.Add(new MacroIntervalAction()
                             {
-                                Interval = (uint)delay
+                                Interval = delay
                             });
                         }
                         var macroModel = macroManager.FindByMacroActionSequence(macro_action_sequence);

@@ -454,7 +454,7 @@ namespace Galbetor.Module.M300.Protocol
 
             if (for_device)
             {
-                packet.AddRange(new byte[] { (byte)0xf2, macro_id, 0, 0, 0 });
+                packet.AddRange(new byte[] { 0xf2, macro_id, 0, 0, 0 });
                 packet.AddRange(unknown);
                 packet.Add(repeatNum);
                 packet.AddRange(interval);

@@ -83,7 +83,7 @@ namespace Galbetor.Module.M600.Protocol
         internal byte[] ConvertMacro(int button_offset, MacroAction m, bool for_device = true)
         {
             byte[] MacroEnd = new byte[27];
-            byte MacroPressDelay = (byte)0;
+            byte MacroPressDelay = 0;
             var MacroReleaseDelay = BitConverter.GetBytes((Int16)0).Reverse();
             var macro_editor_raw_data = new List<byte>();
             var macro_id = MacroIdMap.GetMacroId(ProfileHardwareIndex, button_offset);
