@@ -41,7 +41,7 @@ namespace IxteTix
         private static Logger _logger = LogManager.GetCurrentClassLogger();
         public App():base()
         {
-            bool ret = WindowDPI.SetPerMonitorDPIAware();
+            WindowDPI.SetPerMonitorDPIAware();
         }
         protected override void OnStartup(StartupEventArgs e)
         {
@@ -52,7 +52,7 @@ namespace IxteTix
             string iniFilePath = parentDir.FullName + "\\config.ini";
             Console.WriteLine(iniFilePath);
             StringBuilder  returnValue = new StringBuilder(1024);
-            int result = GetPrivateProfileString("config", "console", "", returnValue, 1024, iniFilePath);
+            GetPrivateProfileString("config", "console", "", returnValue, 1024, iniFilePath);
             if (returnValue.Length>0)
             {
                 ConsoleApplicationOpen = returnValue.ToString();

@@ -225,7 +225,6 @@ namespace Galbetor.Module.K300
                 }
             }
 
-            var keyboardButtonActions = new HashSet<IDeviceButtonAction>();
             this.Dispatcher.Invoke(() =>
             {
                 var layoutModel = ViewModel.LightingLayoutViewModel.KeyLayoutButtonViewModels[0];

@@ -205,7 +205,6 @@ namespace Galbetor.UI.KeyLayout
         private static void OnEnableMouseSelectionChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var sender = d as KeyboardLayoutView;
-            var enabled = (bool)e.NewValue;
             // Pushes the new value to every key already on the content canvas. Keys added later
             // get it from the call at the end of activation.
             sender.EnableButtonToggle();

@@ -38,9 +38,9 @@ namespace Galbetor.Module.M300.Protocol
         /// </summary>
         void Parse(BinaryReader reader, List<byte[]> macros)
         {
-            var useless = reader.ReadByte();
+            reader.ReadByte();
             CurrentProfileIndex = reader.ReadByte();
-            var useless2 = reader.ReadByte();
+            reader.ReadByte();
             Profiles = new List<ProfileRaw>();
 
             var macro_ids = new List<List<byte[]>>();
@@ -48,7 +48,7 @@ namespace Galbetor.Module.M300.Protocol
             // A macro belongs to profile 0 when its first byte, its macro id, is in this set.
             var set = MacroIdMap.GetProfileMacroIdSet(0);
 
-            macro_ids.Add(macros.FindAll(x => set.Contains((int)x[0])));
+            macro_ids.Add(macros.FindAll(x => set.Contains(x[0])));
 
             var i_1 = 0;
 
