@@ -157,7 +157,7 @@ namespace Galbetor.Module.K500
                     Schema = "pipe-1.0",
                     Path = "/k500/game_mode",
 
-                    Method = 1,
+                    Method = PrimitiveMessageMethod.POST,
                     Session = Device.Session,
 
                     Content = content
@@ -174,7 +174,7 @@ namespace Galbetor.Module.K500
                     Schema = "pipe-1.0",
                     Path = "/k500/lighting",
 
-                    Method = 1,
+                    Method = PrimitiveMessageMethod.POST,
                     Session = Device.Session,
 
                     Content = content
@@ -198,7 +198,7 @@ namespace Galbetor.Module.K500
                     Schema = "pipe-1.0",
                     Path = "/k500/key_matrix",
 
-                    Method = 1,
+                    Method = PrimitiveMessageMethod.POST,
                     Session = Device.Session,
 
                     Content = content
@@ -395,7 +395,7 @@ namespace Galbetor.Module.K500
                 Schema = "pipe-1.0",
                 Path = "/k500/sync",
 
-                Method = 0,
+                Method = PrimitiveMessageMethod.GET,
                 Session = Device.Session,
                 Content = content
             };
@@ -434,7 +434,7 @@ namespace Galbetor.Module.K500
                 Schema = "pipe-1.0",
                 Path = "/k500/restore_factory",
 
-                Method = 1,
+                Method = PrimitiveMessageMethod.POST,
                 Session = Device.Session,
                 Content = content
             };

@@ -117,7 +117,7 @@ namespace Galbetor.Module.M300
 	            {
 		            Schema = "pipe-1.0",
 		            Path = "/m300/lighting",
-		            Method = 1,
+		            Method = Method.Write,
 		            Session = Device.Session,
 		            Content = data,
 	            });
@@ -135,7 +135,7 @@ namespace Galbetor.Module.M300
 	            {
 		            Schema = "pipe-1.0",
 		            Path = "/m300/set_dpi_max_level",
-		            Method = 1,
+		            Method = Method.Write,
 		            Session = Device.Session,
 		            Content = data,
 	            });
@@ -147,7 +147,7 @@ namespace Galbetor.Module.M300
 	            {
 		            Schema = "pipe-1.0",
 		            Path = "/m300/set_dpi_active_index",
-		            Method = 1,
+		            Method = Method.Write,
 		            Session = Device.Session,
 		            Content = data,
 	            });
@@ -159,7 +159,7 @@ namespace Galbetor.Module.M300
 	            {
 		            Schema = "pipe-1.0",
 		            Path = "/m300/set_dpi_value",
-		            Method = 1,
+		            Method = Method.Write,
 		            Session = Device.Session,
 		            Content = data,
 	            });
@@ -171,7 +171,7 @@ namespace Galbetor.Module.M300
 	            {
 		            Schema = "pipe-1.0",
 		            Path = "/m300/set_report_rate",
-		            Method = 1,
+		            Method = Method.Write,
 		            Session = Device.Session,
 		            Content = data,
 	            });
@@ -187,7 +187,7 @@ namespace Galbetor.Module.M300
 	            {
 		            Schema = "pipe-1.0",
 		            Path = "/m300/set_keyaction",
-		            Method = 1,
+		            Method = Method.Write,
 		            Session = Device.Session,
 		            Content = data,
 	            }, timeout);
@@ -331,7 +331,7 @@ namespace Galbetor.Module.M300
             {
 	            Schema = "pipe-1.0",
 	            Path = "/m300/sync",
-	            Method = 0,
+	            Method = Method.Read,
 	            Session = Device.Session
             });
         }
@@ -362,7 +362,7 @@ namespace Galbetor.Module.M300
 	        {
 		        Schema = "pipe-1.0",
 		        Path = "/m300/restore_factory",
-		        Method = 1,
+		        Method = Method.Write,
 		        Session = Device.Session,
 		        Content = data,
 	        });

@@ -194,26 +194,26 @@ namespace Galbetor.Module.M600 {
             // subscriptions end with the client's Disposables.
             Bus.Listen<String>("WriteLightingPacket").Subscribe(lighting => {
                 var param = new JObject(new JProperty("lighting_data", lighting));
-                Client.SendMessage(new PrimitiveMessage() { Schema = "pipe-1.0", Path = "/m600/lighting", Method = 1, Session = device.Session, Content = param }, 1000);
+                Client.SendMessage(new PrimitiveMessage() { Schema = "pipe-1.0", Path = "/m600/lighting", Method = Method.Write, Session = device.Session, Content = param }, 1000);
             }).DisposeWith(Disposables);
             Bus.Listen<(IDeviceButtonAction action, IBareButtonAction bareAction)>("ChangeKeyAction").Subscribe(param => {
                 Bus.SendMessage((DeviceViewModel.GetSelectedProfile(), param.action, param.bareAction), "ProfileChangeKeyAction");
             }).DisposeWith(Disposables);
             Bus.Listen<int>("WriteDPIMaxLevelPacket").Subscribe(max_level => {
                 var param = new JObject(new JProperty("max_level", max_level));
-                Client.SendMessage(new PrimitiveMessage() { Schema = "pipe-1.0", Path = "/m600/set_dpi_max_level", Method = 1, Session = device.Session, Content = param }, 1000);
+                Client.SendMessage(new PrimitiveMessage() { Schema = "pipe-1.0", Path = "/m600/set_dpi_max_level", Method = Method.Write, Session = device.Session, Content = param }, 1000);
             }).DisposeWith(Disposables);
             Bus.Listen<int>("WriteDPIActiveIndexPacket").Subscribe(active => {
                 var param = new JObject(new JProperty("active_level", active));
-                Client.SendMessage(new PrimitiveMessage() { Schema = "pipe-1.0", Path = "/m600/set_dpi_active_index", Method = 1, Session = device.Session, Content = param }, 1000);
+                Client.SendMessage(new PrimitiveMessage() { Schema = "pipe-1.0", Path = "/m600/set_dpi_active_index", Method = Method.Write, Session = device.Session, Content = param }, 1000);
             }).DisposeWith(Disposables);
             Bus.Listen<(int, int, int)>("WritePerformanceValuePacket").Subscribe(DPI => {
                 var param = new JObject(new JProperty("index", DPI.Item1), new JProperty("x", DPI.Item2), new JProperty("y", DPI.Item3));
-                Client.SendMessage(new PrimitiveMessage() { Schema = "pipe-1.0", Path = "/m600/set_dpi_value", Method = 1, Session = device.Session, Content = param }, 1000);
+                Client.SendMessage(new PrimitiveMessage() { Schema = "pipe-1.0", Path = "/m600/set_dpi_value", Method = Method.Write, Session = device.Session, Content = param }, 1000);
             }).DisposeWith(Disposables);
             Bus.Listen<int>("WriteReportRatePacket").Subscribe(report_rate => {
                 var param = new JObject(new JProperty("report_rate", report_rate));
-                Client.SendMessage(new PrimitiveMessage() { Schema = "pipe-1.0", Path = "/m600/set_report_rate", Method = 1, Session = device.Session, Content = param }, 1000);
+                Client.SendMessage(new PrimitiveMessage() { Schema = "pipe-1.0", Path = "/m600/set_report_rate", Method = Method.Write, Session = device.Session, Content = param }, 1000);
             }).DisposeWith(Disposables);
             Bus.Listen<(string, int)>("WriteActionPacket").Subscribe(act => {
                 var param = new JObject(new JProperty("key_index", act.Item2), new JProperty("key_data", act.Item1));
@@ -223,7 +223,7 @@ namespace Galbetor.Module.M600 {
                 if (act.Item1.Length > 64) {
                     timeout = 2000;
                 }
-                Client.SendMessage(new PrimitiveMessage() { Schema = "pipe-1.0", Path = "/m600/set_keyaction", Method = 1, Session = device.Session, Content = param }, (int)(timeout * ratio));
+                Client.SendMessage(new PrimitiveMessage() { Schema = "pipe-1.0", Path = "/m600/set_keyaction", Method = Method.Write, Session = device.Session, Content = param }, (int)(timeout * ratio));
             }).DisposeWith(Disposables);
             Bus.SendMessage(true, "CanDeleteProfile");
         }
@@ -420,7 +420,7 @@ namespace Galbetor.Module.M600 {
         }
         public override void OnDeviceConnected() {
             // The reply arrives as /m600/sync and is handled by ProcessProfileFlash.
-            Locator.Current.GetService<IDeamonClient>().SendMessageWithoutStatus(new PrimitiveMessage() { Schema = "pipe-1.0", Path = "/m600/sync", Method = 0, Session = Device.Session });
+            Locator.Current.GetService<IDeamonClient>().SendMessageWithoutStatus(new PrimitiveMessage() { Schema = "pipe-1.0", Path = "/m600/sync", Method = Method.Read, Session = Device.Session });
             Bus.SendMessage((true, 0), "OnFwCheck");
         }
 
@@ -430,7 +430,7 @@ namespace Galbetor.Module.M600 {
             Daemon.SendMessage(new PrimitiveMessage() {
                 Schema = "pipe-1.0",
                 Path = "/m600/set_current_profile_id",
-                Method = 1,
+                Method = Method.Write,
                 Session = Device.Session,
                 Content = param2
             }, 1000);
@@ -458,7 +458,7 @@ namespace Galbetor.Module.M600 {
             // Call daemon to purge profile in device
             var Client = Splat.Locator.Current.GetService<IDeamonClient>();
             var param = new JObject();
-            Client.SendMessage(new PrimitiveMessage() { Schema = "pipe-1.0", Path = "/m600/restore_factory", Method = 1, Session = Device.Session, Content = param }, 1000);
+            Client.SendMessage(new PrimitiveMessage() { Schema = "pipe-1.0", Path = "/m600/restore_factory", Method = Method.Write, Session = Device.Session, Content = param }, 1000);
         }
 
         public override System.Windows.Media.ImageSource GetDeviceIcon() {
