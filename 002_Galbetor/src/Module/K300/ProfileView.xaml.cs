@@ -104,7 +104,7 @@ namespace Galbetor.Module.K300
         {
             // This is read on every hover, so a layout change takes effect on the next hover. A
             // value other than 104 to 108 leaves all zones empty and highlights nothing.
-            var row = K300Extra.Layout_Type;
+            var layout = K300Extra.Layout_Type;
             var bt = (Button)sender;
             var Eare_1 = new List<int>();
             var Eare_2 = new List<int>();
@@ -116,7 +116,7 @@ namespace Galbetor.Module.K300
                 // offsets 104 to 107 go. For example, in layout 108 offset 105 is in zone 1, 106
                 // is in zone 2, and 104 and 107 are in zone 3. In layout 105, offset 104 is in
                 // zone 1.
-                if (row == 104)
+                if (layout == KeyboardLayout.Standard104)
                 {
                     Eare_1 = new List<int>
                         { 0, 1, 2, 3, 16, 17, 18, 19, 20, 37, 38, 39, 40, 58, 59, 60, 61, 74, 75, 76, 77, 91, 92, 93 };
@@ -135,7 +135,7 @@ namespace Galbetor.Module.K300
                         33, 54, 71, 87, 102, 34, 55, 72, 88, 35, 56, 73, 89, 103, 36, 57, 90
                     };
                 }
-                else if (row == 105)
+                else if (layout == KeyboardLayout.Standard105)
                 {
                     Eare_1 = new List<int>
                     {
@@ -157,7 +157,7 @@ namespace Galbetor.Module.K300
                     };
 
                 }
-                else if (row == 106)
+                else if (layout == KeyboardLayout.Standard106)
                 {
                     Eare_1 = new List<int>
                     {
@@ -181,7 +181,7 @@ namespace Galbetor.Module.K300
                         33, 54, 71, 87, 102, 34, 55, 72, 88, 35, 56, 73, 89, 103, 36, 57, 90
                     };
                 }
-                else if (row == 107)
+                else if (layout == KeyboardLayout.Standard107)
                 {
                     Eare_1 = new List<int>
                     {
@@ -202,7 +202,7 @@ namespace Galbetor.Module.K300
                         33, 54, 71, 87, 102, 34, 55, 72, 88, 35, 56, 73, 89, 103, 36, 57, 90, 106
                     };
                 }
-                else if (row == 108)
+                else if (layout == KeyboardLayout.Standard108)
                 {
                     Eare_1 = new List<int>
                     {
