@@ -384,7 +384,7 @@ namespace Galbetor.Module.M300
 	            Bus.SendMessage(param, "ChangeKeyAction");
 	            return Unit.Default;
             });
-            ReactiveCommand<IDeviceButtonAction, Unit> OtherCommand = ReactiveCommand.Create<IDeviceButtonAction, Unit>((param) =>
+            ReactiveCommand<IDeviceButtonAction, Unit> DefaultCommand = ReactiveCommand.Create<IDeviceButtonAction, Unit>((param) =>
             {
 	            // "Restore to default" assigns the button's own DefaultAction.
 	            Bus.SendMessage((param, param.DefaultAction), "ChangeKeyAction");
@@ -401,12 +401,12 @@ namespace Galbetor.Module.M300
             if (deviceButtonAction.DefaultAction is MouseButtonAction MBAction)
                 if (MBAction.Scancode == MouseButtonAction.Disable1 || MBAction.Scancode == MouseButtonAction.Disable2)
                 {
-	                ReactiveCommand<IDeviceButtonAction, Unit> EnableCommand = ReactiveCommand.Create<IDeviceButtonAction, Unit>((param) =>
+	                ReactiveCommand<IDeviceButtonAction, Unit> DefaultDisableCommand = ReactiveCommand.Create<IDeviceButtonAction, Unit>((param) =>
 	                {
 		                Bus.SendMessage((param, (IBareButtonAction) new MouseButtonAction(MBAction.Scancode)), "ChangeKeyAction");
 		                return Unit.Default;
 	                });
-	                DisableItem = MenuUtility.Create(Internationalization.FindString("Legion.Action.Disable"), deviceButtonAction, EnableCommand);
+	                DisableItem = MenuUtility.Create(Internationalization.FindString("Legion.Action.Disable"), deviceButtonAction, DefaultDisableCommand);
                 }
 
             return new ObservableCollection<Control>
@@ -415,7 +415,7 @@ namespace Galbetor.Module.M300
 	            MenuUtility.CreateSubmenu(Internationalization.FindString("Legion.Mouse"), LoadMouse(deviceButtonAction, Command)),
 	            MenuUtility.CreateSubmenu(Internationalization.FindString("Legion.Media"), LoadMedia(deviceButtonAction, Command)),
 	            DisableItem,
-	            MenuUtility.Create(Internationalization.FindString("Legion.RestoreToDefault"), deviceButtonAction, OtherCommand),
+	            MenuUtility.Create(Internationalization.FindString("Legion.RestoreToDefault"), deviceButtonAction, DefaultCommand),
             };
         }
 

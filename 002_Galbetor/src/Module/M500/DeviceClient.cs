@@ -609,7 +609,7 @@ namespace Galbetor.Module.M500
         {
             // Menu picks and the reset entry both go through "ChangeKeyAction". The constructor
             // then forwards them together with the selected profile.
-            var _1RespondCommand = ReactiveCommand.Create<(IDeviceButtonAction ButtonAction, IBareButtonAction MenuAction), Unit>(param =>
+            var KeyActionCommand = ReactiveCommand.Create<(IDeviceButtonAction ButtonAction, IBareButtonAction MenuAction), Unit>(param =>
             {
                 Bus.SendMessage(param, "ChangeKeyAction");
 
@@ -617,7 +617,7 @@ namespace Galbetor.Module.M500
             });
 
             // The reset entry assigns the button's own DefaultAction.
-            var _2RespondCommand = ReactiveCommand.Create<IDeviceButtonAction, Unit>(param =>
+            var DefaultCommand = ReactiveCommand.Create<IDeviceButtonAction, Unit>(param =>
             {
                 Bus.SendMessage((param, param.DefaultAction), "ChangeKeyAction");
 
@@ -626,10 +626,10 @@ namespace Galbetor.Module.M500
 
             return new ObservableCollection<Control>
             {
-                MenuUtility.CreateSubmenu(Internationalization.FindString("Legion.Macro"), CurrentMacroManager.GenerateContextMenuItems(deviceButtonAction, _1RespondCommand)),
-                MenuUtility.CreateSubmenu(Internationalization.FindString("Legion.Mouse"), LoadMouse(deviceButtonAction,_1RespondCommand)),
-                MenuUtility.CreateSubmenu(Internationalization.FindString("Legion.Media"), LoadMedia(deviceButtonAction,_1RespondCommand)),
-                MenuUtility.Create(Internationalization.FindString("Legion.RestoreToDefault"), deviceButtonAction, _2RespondCommand),
+                MenuUtility.CreateSubmenu(Internationalization.FindString("Legion.Macro"), CurrentMacroManager.GenerateContextMenuItems(deviceButtonAction, KeyActionCommand)),
+                MenuUtility.CreateSubmenu(Internationalization.FindString("Legion.Mouse"), LoadMouse(deviceButtonAction,KeyActionCommand)),
+                MenuUtility.CreateSubmenu(Internationalization.FindString("Legion.Media"), LoadMedia(deviceButtonAction,KeyActionCommand)),
+                MenuUtility.Create(Internationalization.FindString("Legion.RestoreToDefault"), deviceButtonAction, DefaultCommand),
             };
         }
 

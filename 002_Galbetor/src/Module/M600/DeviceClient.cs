@@ -481,23 +481,23 @@ namespace Galbetor.Module.M600 {
                 }
              );
 
-            var RestoreCommand = ReactiveCommand.Create<IDeviceButtonAction, Unit>(
+            var DisableCommand = ReactiveCommand.Create<IDeviceButtonAction, Unit>(
                 param => {
                     Bus.SendMessage((param, (IBareButtonAction)new MouseButtonAction(MouseButtonAction.Disable1)), "ChangeKeyAction");
                     return Unit.Default;
                 }
              );
-            var DisableItem = MenuUtility.Create(Internationalization.FindString("Legion.Action.Disable"), deviceButtonAction, RestoreCommand);
+            var DisableItem = MenuUtility.Create(Internationalization.FindString("Legion.Action.Disable"), deviceButtonAction, DisableCommand);
             // If the button's default is itself a disable code, Disable reuses that exact code
             // instead of Disable1.
             if (deviceButtonAction.DefaultAction is MouseButtonAction Action && (Action.Scancode == MouseButtonAction.Disable1 || Action.Scancode == MouseButtonAction.Disable2)) {
-                var RestoreCommand1 = ReactiveCommand.Create<IDeviceButtonAction, Unit>(
+                var DefaultDisableCommand = ReactiveCommand.Create<IDeviceButtonAction, Unit>(
                     param => {
                         Bus.SendMessage((param, (IBareButtonAction)new MouseButtonAction(Action.Scancode)), "ChangeKeyAction");
                         return Unit.Default;
                     }
                  );
-                DisableItem = MenuUtility.Create(Internationalization.FindString("Legion.Action.Disable"), deviceButtonAction, RestoreCommand1);
+                DisableItem = MenuUtility.Create(Internationalization.FindString("Legion.Action.Disable"), deviceButtonAction, DefaultDisableCommand);
             }
 
             var ContextMenu = new ObservableCollection<Control> {
