@@ -484,9 +484,9 @@ namespace Galbetor
         
         private void MenuAbout_Click(object sender, RoutedEventArgs e)
         {
-            AboutWindow fm1 = new AboutWindow();
-            fm1.Owner = Application.Current.MainWindow;
-            fm1.ShowDialog();
+            AboutWindow aboutWindow = new AboutWindow();
+            aboutWindow.Owner = Application.Current.MainWindow;
+            aboutWindow.ShowDialog();
         }
 
         private void MenuUpdate_Click(object sender, RoutedEventArgs e)

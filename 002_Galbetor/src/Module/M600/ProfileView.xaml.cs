@@ -314,16 +314,16 @@ namespace Galbetor.Module.M600
         /// </summary>
         public static bool GetBitValue(Int32 value, UInt16 index)
         {
-            byte bbb=(byte)value;
-            bool[] bk = { false, false, false, false, false, false, false ,false};
-            int ii = 0;
-            for (int i = 1; ii < 8; ++ii)
+            byte low_byte=(byte)value;
+            bool[] bits = { false, false, false, false, false, false, false ,false};
+            int bit = 0;
+            for (int mask = 1; bit < 8; ++bit)
             {
-                bk[ii] = (bbb & i) == 0 ? false : true;
-                i = i << 1;
+                bits[bit] = (low_byte & mask) == 0 ? false : true;
+                mask = mask << 1;
             }
 
-            return bk[index];
+            return bits[index];
         }
 
         /// <summary>

@@ -390,9 +390,9 @@ namespace Galbetor.Module.M300.Protocol
                 else
                 {
                     var d2 = MouseActionTable.GetKeyMatrixAction(rmb);
-                    if (d2 is MouseButtonAction abc)
+                    if (d2 is MouseButtonAction mouse_action)
                     {
-                        if (abc.Scancode == MouseButton.Left)
+                        if (mouse_action.Scancode == MouseButton.Left)
                         {
                             LeftButtonCount++;
                         }

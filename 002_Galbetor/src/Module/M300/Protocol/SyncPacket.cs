@@ -50,15 +50,15 @@ namespace Galbetor.Module.M300.Protocol
 
             macro_ids.Add(macros.FindAll(x => set.Contains(x[0])));
 
-            var i_1 = 0;
+            var profile_index = 0;
 
             var packet = reader.ReadBytes(129);
-            Logger.Trace("Profile {0}:\n{1}", i_1, string.Join(",", packet));
+            Logger.Trace("Profile {0}:\n{1}", profile_index, string.Join(",", packet));
             var profile = new ProfileRaw
             {
-                ProfileName = $"{Internationalization.FindString("Legion.Profile")} {i_1 + 1}",
+                ProfileName = $"{Internationalization.FindString("Legion.Profile")} {profile_index + 1}",
                 ProfileRawPacket = packet,
-                ProfileMacroData = macro_ids[i_1],
+                ProfileMacroData = macro_ids[profile_index],
             };
             Profiles.Add(profile);
         }

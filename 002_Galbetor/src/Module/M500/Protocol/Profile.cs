@@ -561,7 +561,7 @@ namespace Galbetor.Module.M500.Protocol
         internal void DoSetAction(IDeviceButtonAction current, IBareButtonAction f)
         {
             var kp = M500LayoutKeyboard.GetDefaultPosition(current.DefaultAction);
-            var device_offset = this.DeviceMatrix.FirstOrDefault(x => x.DefaultAction.Equals(kp.KeyAction));
+            var old = this.DeviceMatrix.FirstOrDefault(x => x.DefaultAction.Equals(kp.KeyAction));
             var button_id = MacroIdMap.GetMacroId(ProfileHardwareIndex, kp.DeviceOffset);
             switch (f)
             {
@@ -571,7 +571,7 @@ namespace Galbetor.Module.M500.Protocol
                         // The matrix entry must hold the new action before WriteKeyActionPacket,
                         // because it rebuilds the macro records from DeviceMatrix. Otherwise the
                         // new macro would be missing from ProfileMacroData.
-                        device_offset.CurrentAction = f;
+                        old.CurrentAction = f;
                         this.WriteKeyActionPacket(data, kp.DeviceOffset);
                         current.CurrentAction = f;
                         
@@ -582,7 +582,7 @@ namespace Galbetor.Module.M500.Protocol
                     {
                         var data = MouseActionTable
                             .GetKeyMatrixRaw(m);
-                        device_offset.CurrentAction = f;
+                        old.CurrentAction = f;
                         this.WriteKeyActionPacket(data, kp.DeviceOffset);
                         current.CurrentAction = f;
                         
@@ -593,7 +593,7 @@ namespace Galbetor.Module.M500.Protocol
                     {
                         var data = MouseActionTable
                             .GetKeyMatrixRaw(k);
-                        device_offset.CurrentAction = f;
+                        old.CurrentAction = f;
                         this.WriteKeyActionPacket(data, kp.DeviceOffset);
                         current.CurrentAction = f;
                         break;
