@@ -22,6 +22,7 @@ using System.Reactive.Disposables;
 using System.Text;
 using System.Windows;
 using System.Windows.Media;
+using System.Windows.Input;
 
 namespace Galbetor.Module.M500.Protocol
 {
@@ -416,7 +417,7 @@ namespace Galbetor.Module.M500.Protocol
                             var action = MouseActionTable.GetKeyMatrixAction(_rmb);
                             // LeftButtonCount counts buttons mapped to the scancode-0 mouse
                             // action. SetAction uses it to keep at least one such button.
-                            if (action is MouseButtonAction m && m.Scancode == 0)
+                            if (action is MouseButtonAction m && m.Scancode == MouseButton.Left)
                             {
                                 LeftButtonCount++;
                             }
@@ -609,7 +610,7 @@ namespace Galbetor.Module.M500.Protocol
         internal void SetAction(IDeviceButtonAction current, IBareButtonAction f)
         {
             int count_old = LeftButtonCount;
-            if (current.CurrentAction is MouseButtonAction && ((MouseButtonAction)current.CurrentAction).Scancode == 0)
+            if (current.CurrentAction is MouseButtonAction && ((MouseButtonAction)current.CurrentAction).Scancode == MouseButton.Left)
             {
                 if (!(f is MouseButtonAction))
                 {
@@ -617,7 +618,7 @@ namespace Galbetor.Module.M500.Protocol
                 }
                 else
                 {
-                    if ((f as MouseButtonAction).Scancode != 0)
+                    if ((f as MouseButtonAction).Scancode != MouseButton.Left)
                     {
                         count_old--;
                     }
@@ -639,7 +640,7 @@ namespace Galbetor.Module.M500.Protocol
                 // count is unchanged.
                 LeftButtonCount--;
             }
-            if (f is MouseButtonAction && ((MouseButtonAction)f).Scancode == 0)
+            if (f is MouseButtonAction && ((MouseButtonAction)f).Scancode == MouseButton.Left)
             {
                 LeftButtonCount++;
             }

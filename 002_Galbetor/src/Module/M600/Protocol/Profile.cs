@@ -200,11 +200,11 @@ namespace Galbetor.Module.M600.Protocol
         internal void SetAction(IDeviceButtonAction current, IBareButtonAction f)
         {
             var cnt = LeftButtonCount;
-            if (current.CurrentAction is MouseButtonAction m1 && m1.Scancode == 0x00)
+            if (current.CurrentAction is MouseButtonAction m1 && m1.Scancode == MouseButton.Left)
             {
                 if (f is MouseButtonAction m2)
                 {
-                    if (m2.Scancode != 0x00)
+                    if (m2.Scancode != MouseButton.Left)
                     {
                         cnt--;
                     }
@@ -227,7 +227,7 @@ namespace Galbetor.Module.M600.Protocol
                 LeftButtonCount--;
 
             }
-            if (f is MouseButtonAction m3 && m3.Scancode == 0x00)
+            if (f is MouseButtonAction m3 && m3.Scancode == MouseButton.Left)
             {
                 LeftButtonCount++;
             }
@@ -525,7 +525,7 @@ namespace Galbetor.Module.M600.Protocol
                 else
                 {
                     var d = MouseActionTable.GetKeyMatrixAction(rmb);
-                    if (d is MouseButtonAction m1 && m1.Scancode == 0x00)
+                    if (d is MouseButtonAction m1 && m1.Scancode == MouseButton.Left)
                     {
                         LeftButtonCount++;
                     }
