@@ -155,7 +155,7 @@ namespace Galbetor.Tests.Core
         }
 
         [Fact]
-        public async Task SeveralFramesInOneReadAndLongPayloadsArrive()
+        public async Task SeveralFramesInOneReadSplitFramesAndLongPayloadsArrive()
         {
             var messages = Collect<PrimitiveMessage>("ReceivedDeamonMessage", out var subscription);
             using (subscription)
@@ -171,6 +171,13 @@ namespace Galbetor.Tests.Core
                 Assert.Equal("/k300/event/light", first.Path);
                 Assert.Equal(longText, (string)first.Content["light_packet"]);
                 Assert.Equal("/k300/event/key", Take(messages).Path);
+
+                // A frame cut by the end of one read is completed by the next.
+                var split = Frame("{\"path\":\"/k300/event/key\",\"session\":\"fr-2\",\"content\":{}}");
+                await WriteAsync(server, split[..20]);
+                await Task.Delay(300);
+                await WriteAsync(server, split[20..]);
+                Assert.Equal("fr-2", Take(messages).Session);
             }
         }
     }

@@ -225,24 +225,33 @@ namespace Galbetor.IPC.HAW
                 await _PipeStream.ConnectAsync(1500);
                 MessageBus.Current.SendMessage<Service.IDeamonClient>(this, "OnDeamonConnected");
                 byte[] buf = new byte[65536];
+                byte[] pending = new byte[0];
                 while (true)
                 {
                     var received = await _PipeStream.ReadAsync(buf, 0, 65536);
                     if (received > 0)
                     {
-                        int read = received;
-                        Logger.Debug("Read {} bytes from server", read);
-                        // A read shorter than one header is dropped.
-                        if (read < 8)
+                        Logger.Debug("Read {} bytes from server", received);
+                        // The bytes of a frame cut off by the end of the previous read come first.
+                        byte[] data = new byte[pending.Length + received];
+                        Array.Copy(pending, data, pending.Length);
+                        Array.Copy(buf, 0, data, pending.Length, received);
+                        // read covers the whole frames only; the rest waits for the next read.
+                        int read = 0;
+                        while (data.Length - read >= 8 && data.Length - read >= 8 + BitConverter.ToUInt16(data, read + 6))
                         {
-                            Logger.Error("Data is unsatisfied, read={}", read);
+                            read += 8 + BitConverter.ToUInt16(data, read + 6);
+                        }
+                        pending = data[read..];
+                        if (read == 0)
+                        {
+                            Logger.Debug("Data is unsatisfied, read={}", data.Length);
                             continue;
                         }
 
-                        // Copied because buf is overwritten by the next ReadAsync while dispatch
-                        // may still be queued.
+                        // Only the whole frames are handed to dispatch.
                         byte[] actual_buf = new byte[read];
-                        Array.Copy(buf, actual_buf, read);
+                        Array.Copy(data, actual_buf, read);
                         DispatchTask = DispatchTask.ContinueWith(t => Dispatch(read, actual_buf));
                     }
                     else
