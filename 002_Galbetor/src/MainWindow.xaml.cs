@@ -534,16 +534,16 @@ namespace Galbetor
         {
             System.Threading.Thread thread = new System.Threading.Thread(() =>
             {
+                // Always sleeps at least once. It then waits in 5 second steps on this thread, not
+                // the UI's, until both ids are non-empty and the counts match, and sends only once,
+                // unlike the worker.
+                do
+                {
+                    System.Threading.Thread.Sleep(5000);
+                } while (!(IPC.DeviceEvent.SwitchDevice_Pid != "") || !(IPC.DeviceEvent.SwitchDevice_Vid != "")
+                         || MainWindowsViewModel.DeviceList != MainWindowsViewModel.MsgDeviceList.Count);
                 System.Windows.Application.Current.Dispatcher.Invoke((System.Threading.ThreadStart)delegate ()
                 {
-                    // Always sleeps at least once. It then waits in 5 second steps until both ids
-                    // are non-empty and the counts match, and sends only once, unlike the worker.
-                    do
-                    {
-                        System.Threading.Thread.Sleep(5000);
-                    } while (!(IPC.DeviceEvent.SwitchDevice_Pid != "") || !(IPC.DeviceEvent.SwitchDevice_Vid != "")
-                             || MainWindowsViewModel.DeviceList != MainWindowsViewModel.MsgDeviceList.Count);
-
                     PrimitiveDevice device = new PrimitiveDevice()
                     {
                         DevicePath = "",
@@ -553,6 +553,8 @@ namespace Galbetor
                     MessageBus.Current.SendMessage(device, "myMsgOnline");
                 });
             });
+            // The wait must not keep the process alive once the window has closed.
+            thread.IsBackground = true;
             thread.Start();
 
         }
