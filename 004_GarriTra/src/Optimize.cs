@@ -86,10 +86,19 @@ namespace GarriTra
 
                             if (item.Status == ServiceControllerStatus.Running && item.CanStop)
                             {
-                                item.Stop();
-                                // Set to Stopped right after Stop() is requested, without waiting
-                                // for the service to reach that state.
-                                ss.CurrentStatus = ServiceControllerStatus.Stopped;
+                                // A service that refuses to stop is left running, and the others
+                                // are still stopped.
+                                try
+                                {
+                                    item.Stop();
+                                    // Set to Stopped right after Stop() is requested, without
+                                    // waiting for the service to reach that state.
+                                    ss.CurrentStatus = ServiceControllerStatus.Stopped;
+                                }
+                                catch (Exception ex)
+                                {
+                                    LogHelper.Log($"[Optimize] [StopServices] service_name = {ss.ServiceName} 停止失败：ex = " + ex.Message);
+                                }
                             }
                             LogHelper.Log($"[Optimize] [StopServices] service_name = {ss.ServiceName} \t original_status = {ss.OriginalStatus} \t current_status = {ss.CurrentStatus} \t service_type = {ss.ServiceType} \t display_name = {ss.DisplayName}");
                         }
@@ -98,8 +107,8 @@ namespace GarriTra
                             ss.IsExist = false;
                         }
                     }
-                    // Reached only if the whole loop runs without an exception; StartRecovery
-                    // restarts nothing unless this flag is true.
+                    // Reached unless the service list can't be read; StartRecovery restarts
+                    // nothing unless this flag is true.
                     GlobalCurrentStatus.InGameAccelerating = true;
                 }
                 catch (Exception ex)
@@ -153,8 +162,8 @@ namespace GarriTra
             }
             if (GlobalCurrentStatus.InGameAccelerating)
             {
-                // Cleared before restarting, so a second call does nothing even if the restart
-                // throws.
+                // Cleared before restarting, so a second call does nothing even if the service
+                // list can't be read.
                 GlobalCurrentStatus.InGameAccelerating = false;
                 //恢复暂停的服务
                 try
@@ -169,7 +178,15 @@ namespace GarriTra
                             // started.
                             if (item.Status == ServiceControllerStatus.Stopped && ss.OriginalStatus == ServiceControllerStatus.Running)
                             {
-                                item.Start();
+                                // A service that fails to start does not keep the others stopped.
+                                try
+                                {
+                                    item.Start();
+                                }
+                                catch (Exception ex)
+                                {
+                                    LogHelper.Log($"[Optimize] [StartRecovery] service_name = {ss.ServiceName} 启动失败：ex = " + ex.Message);
+                                }
                             }
                             // Start() does not wait, so the refreshed status may still be
                             // StartPending.
