@@ -249,10 +249,9 @@ namespace Galbetor.IPC.HAW
                             continue;
                         }
 
-                        // Only the whole frames are handed to dispatch.
-                        byte[] actual_buf = new byte[read];
-                        Array.Copy(data, actual_buf, read);
-                        DispatchTask = DispatchTask.ContinueWith(t => Dispatch(read, actual_buf));
+                        // data is new for each read, so a dispatch still queued keeps its bytes;
+                        // only the whole frames in it are handed on.
+                        DispatchTask = DispatchTask.ContinueWith(t => Dispatch(read, data));
                     }
                     else
                     {
